@@ -1,0 +1,46 @@
+using System;
+using Android.App;
+using Android.OS;
+using Android.Webkit;
+using Android.Widget;
+using TalmeRia.App.Droid;
+using TalmeRia.App.Droid.ContentProviders;
+
+namespace SpecDroid
+{
+    [Activity (Label = "Media")]
+    public class Media : Activity
+    {
+        protected override void OnCreate(Bundle bundle)
+        {
+            base.OnCreate(bundle);
+            // ShowNow is reset before display so it is not shown again automatically.
+            var SQL = "Update UserSettings set ShowNow = 0";
+            SCTools.UpdateDB(SQL);
+            SetContentView(Resource.Layout.media);
+            var machinemodel="Library";
+            var Filename = SCTools.UserFilename();
+            // An empty Machine_ID means the file belongs to no machine, and its file name becomes
+            // the title.
+            string MM = SCTools.Machine_ID_From_Filename(Filename);
+
+            if (MM!="") {
+              machinemodel = SCTools.MachineModel(Convert.ToInt32(MM))+ " " + SCTools.Description_From_Filename(Filename);
+            } else {
+              machinemodel = Filename;
+            }
+            Window.SetTitle(machinemodel);
+            String pdfFilePath = GlobalVars.pdfDirectory + "/" + Filename;
+
+            WebView webView = FindViewById <WebView>(Resource.Id.wv1);
+            if (webView != null) {
+              // Loads the saved file straight from local storage into the WebView with zoom turned
+              // on.
+              string viewerUrl = "file:///" + pdfFilePath;
+              webView.Settings.SetSupportZoom(true);
+              webView.Settings.BuiltInZoomControls = true;
+              webView.LoadUrl(viewerUrl);
+                }
+        }
+    }
+}

@@ -1,0 +1,96 @@
+using Android.App;
+using Android.OS;
+using Android.Widget;
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Views;
+using System.Data;
+using TalmeRia.App.Common.Tracking;
+
+namespace SpecDroid
+{
+    [Activity(Label = "TalmeRia", Theme = "@style/Theme.Main")]
+    public class Range : Activity
+    {
+        readonly ActivityTracker _activityTracker = new ActivityTracker();
+        List<string> tableItems = new List<string>();
+        List<string> tableValues = new List<string>();
+        protected override void OnCreate(Bundle bundle)
+        {
+            if (SCTools.CHKEXP() == true)
+            {
+                Console.WriteLine("EXPIRED!!!");
+                Intent expired = new Intent(this, typeof(Expired));
+                expired.AddFlags(ActivityFlags.ReorderToFront | ActivityFlags.NewTask);
+                StartActivity(expired);
+                Finish();
+            }
+            var tmp_region = SCTools.Family(SCTools.UserFamily_ID());
+            Window.SetTitle(tmp_region);
+            base.OnCreate(bundle);
+            SetContentView(Resource.Layout.tabThree);
+
+            string SQL = "Select Literal_ID, Range_ID from Range Where Range.Family_ID = " + SCTools.UserFamily_ID().ToString();
+            string SQLv = SCTools.UserLanguage_ID();
+            System.Data.DataTable dt = SCTools.ExecuteSqlIntoDataTable(SQL);
+
+            dt.Columns.Add("Range");
+            foreach (DataRow r in dt.Rows)
+            {
+                r["Range"] = SCTools.GetText(Convert.ToInt32(r["Literal_ID"]), SQLv);
+            }
+            DataView dv = dt.DefaultView;
+            dv.Sort = "Range ASC";
+            dt = dv.ToTable();
+            foreach (DataRow r in dt.Rows)
+            {
+                tableItems.Add(r["Range"].ToString());
+                tableValues.Add(r["Range_ID"].ToString());
+            }
+            ListView listView = FindViewById<ListView>(Resource.Id.listView1);
+            ArrayAdapter<string> adapter = new ArrayAdapter<string>(this, Android.Resource.Layout.SimpleListItem1, tableItems);
+            listView.Adapter = adapter;
+            listView.ItemClick += delegate (object sender, AdapterView.ItemClickEventArgs e) {
+                int position = e.Position;
+                string selected = tableItems[position];
+                int selectedValue = Convert.ToInt32(tableValues[position]);
+                SQL = "update UserSettings set Sub_Range_ID = 0 ";
+                SCTools.UpdateDB(SQL);
+                SQL = "update UserSettings set Range_ID = '" + selectedValue.ToString() + "' ";
+                SCTools.UpdateDB(SQL);
+                _activityTracker.RangeSelected(selectedValue, selected);
+                if (SCTools.HasSubRange(Convert.ToInt32(selectedValue)))
+                {
+                    StartActivity(typeof(Sub_Range));
+                }
+                else
+                {
+                    StartActivity(typeof(Manufacturer));
+                }
+            };
+            if (MainScreen.CID == 8)
+            {
+                Button export_all_button = FindViewById<Button>(Resource.Id.buttonExport);
+                export_all_button.Visibility = ViewStates.Visible;
+                export_all_button.Click += delegate
+                {
+                    try
+                    {
+                        StartActivity(SCTools.OpenHub());
+                        Toast.MakeText(this.ApplicationContext, "Opening MELVALIN Hub...", ToastLength.Short).Show();
+                    }
+                    catch
+                    {
+                        Toast.MakeText(this.ApplicationContext, "MELVALIN Hub app not found", ToastLength.Short).Show();
+                    }
+                };
+            }
+            else
+            {
+                Button export_all_button = FindViewById<Button>(Resource.Id.buttonExport);
+                export_all_button.Visibility = ViewStates.Invisible;
+            }
+        }
+    }
+}
