@@ -19,12 +19,9 @@ using Android.Views.InputMethods;
 using Android.Widget;
 using TalmeRia.App.Common;
 using TalmeRia.App.Common.Activation;
-using TalmeRia.App.Common.Entities;
-using TalmeRia.App.Common.Extensions;
 using TalmeRia.App.Common.Net;
 using SpecDroid.Adapters;
 using SpecDroid.Extensions;
-using SpecDroid.Layouts;
 using SpecDroid.Utils;
 
 namespace SpecDroid
@@ -37,7 +34,7 @@ namespace SpecDroid
         private static int _cid = 0;
         private static bool _downloading = false;
         private static long _downloadBytes = -1;
-        private static readonly IWebClient WebClient = new TalmeRia.App.Common.Net.WebClient("https://activation.example");
+        private static readonly IWebClient WebClient = new TalmeRia.App.Common.Net.WebClient(GlobalVars.activation);
 
         private static readonly ActivationServiceCaller ActivationServiceCaller =
             new ActivationServiceCaller(DroidLogger.Instance, WebClient);
@@ -62,6 +59,49 @@ namespace SpecDroid
         private Button _useCode;
         private Button _useLogin;
         private string _currentAuthorizer = "code";
+
+        protected override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            SetContentView(Resource.Layout.activate);
+            BindToView();
+            FindViewById<Button>(Resource.Id.activate).Click += async (sender, e) => await ActivateNow(this);
+            if (HasInternetConnection)
+            {
+                _ = SetupCorporatesDropdown();
+            }
+            else
+            {
+                _activatePanel.Visibility = ViewStates.Gone;
+                _noConnection.Visibility = ViewStates.Visible;
+            }
+            if (MainScreen.ac_code != "")
+            {
+                _codeText.Text = MainScreen.ac_code;
+            }
+        }
+
+        /// <summary>
+        /// The size from a HEAD request. The call runs on the pool, so the UI thread that waits for
+        /// it does not block the context the call would resume on.
+        /// </summary>
+        internal static double GetResponseSize(Uri url)
+        {
+            return Task.Run(() => WebClient.GetDownloadByteSizeAsync(url)).Result;
+        }
+
+        private void All_done(Activity activity)
+        {
+            activity.RunOnUiThread(() =>
+            {
+                DisposeProgressDialog(ref _installProgressDialog);
+                Toast.MakeText(activity, "Activation complete.", ToastLength.Long).Show();
+                var intent = new Intent(activity, typeof(MainScreen));
+                intent.AddFlags(ActivityFlags.ClearTop);
+                activity.StartActivity(intent);
+                activity.Finish();
+            });
+        }
         private async Task SetupCorporatesDropdown()
         {
             var authorizers = await ActivationServiceCaller.GetAuthenticationSources();
@@ -251,7 +291,7 @@ namespace SpecDroid
             {
                 SetNoActivation();
             }
-            else if (selectionSource.Type == AuthenticationSourceType.Api)
+            else if (selectionSource.Type == AuthenticationSourceType.Login)
             {
                 _currentAuthorizer = selectionSource.Authorizer;
                 SetActivateViewToLogin();
@@ -416,7 +456,7 @@ namespace SpecDroid
 
         private void DownloadVaultFile(Activate activity, ActivationResponse activationResponse)
         {
-            Uri url = new Uri(@"https://www.vault-downloads.example/apps/vault/" + activationResponse.Filename + ".zip");
+            Uri url = new Uri(GlobalVars.downloads + "apps/vault/" + activationResponse.Filename + ".zip");
 
             var urlSize = GetResponseSize(url);
 

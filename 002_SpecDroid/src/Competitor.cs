@@ -156,6 +156,7 @@ namespace SpecDroid
               int prevSection = 0;
               bool isFirst = true;
               bool hasStage = SCTools.DbHasStageIds();
+              Current_Manufacturer = "";
               foreach (System.Data.DataRow row in dt.Rows)
                 {
                   int CurrentMachine = Convert.ToInt32(row["Machine_ID"]);
@@ -163,9 +164,8 @@ namespace SpecDroid
                   if ( CurrentMachine != SCTools.UserMachine_ID() && CurrentMachine != CPID)
                     {
                     manu = row["Manufacturer"].ToString();
-                    // Current_Manufacturer is static and never reset here, so if the first row
-                    // matches the value left from a previous build, no group is created before
-                    // children[0] is used.
+                    // Current_Manufacturer is static, so it is reset before the first row and
+                    // every build starts a group for it.
                     if (manu != Current_Manufacturer)
                     {
                       groups.Add(row["Manufacturer"].ToString().ToUpper());

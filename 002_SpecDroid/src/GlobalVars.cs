@@ -1,5 +1,4 @@
 using System.IO;
-using Android.Database.Sqlite;
  
 namespace SpecDroid
 {
@@ -10,6 +9,9 @@ namespace SpecDroid
         public static string pdfDirectory = Path.Combine(documents, "pdf");
         public static string Masterdb = Path.Combine(databases, "master");
         public static string masterConnectionString = "Data Source=" + Masterdb;
+        // Server addresses are settings of the environment, as Xamarin's AndroidEnvironment sets them.
+        public static string activation = System.Environment.GetEnvironmentVariable("TALMERIA_ACTIVATION_URL") ?? "https://activation.example";
+        public static string downloads = System.Environment.GetEnvironmentVariable("TALMERIA_DOWNLOADS_URL") ?? "https://www.vault-downloads.example/";
 
         public static string db()
         {

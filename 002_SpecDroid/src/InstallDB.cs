@@ -6,7 +6,6 @@ using Android.App;
 using Android.OS;
 using SpecDroid;
 using Mono.Data.Sqlite;
-using TalmeRia.App.Droid.ContentProviders;
 
 namespace SpecDroid
 {

@@ -6,10 +6,7 @@ using Android.Content;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using Android.Media;
 using System.Collections.Generic;
-using TalmeRia.App.Droid;
-using TalmeRia.App.Droid.ContentProviders;
 
 namespace SpecDroid
 {

@@ -392,6 +392,7 @@ namespace SpecDroid
 			    _loadingDialog.Dispose();
 			    _loadingDialog = null;
 			}
+			FindViewById<Button>(Resource.Id.szActivate).Visibility = ViewStates.Visible;
 
 			// The expiry screen is started with NewTask and ClearTop and this activity is
 			// finished, so Back does not return to the home screen.
@@ -440,6 +441,15 @@ namespace SpecDroid
 				{
 					StartActivity(typeof(Activate));
 				}
+			}
+		}
+
+		// Media resets ShowNow once shown; a file marked to show now opens at start.
+		void CheckForNewData()
+		{
+			if (CID != 0 && SCTools.UserShowNow() == 1)
+			{
+				StartActivity(typeof(Media));
 			}
 		}
 

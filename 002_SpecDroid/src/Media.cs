@@ -3,8 +3,6 @@ using Android.App;
 using Android.OS;
 using Android.Webkit;
 using Android.Widget;
-using TalmeRia.App.Droid;
-using TalmeRia.App.Droid.ContentProviders;
 
 namespace SpecDroid
 {

@@ -7,8 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SpecDroid;
-using TalmeRia.App.Droid;
-using TalmeRia.App.Droid.ContentProviders;
 
 namespace SpecDroid
 {

@@ -628,6 +628,32 @@ namespace SpecDroid
 				StartActivity(typeof(Competitor));
 			};
 		}
+		/// <summary>
+		/// Only media rows act: a file already saved opens the Library, else the download is
+		/// offered with its size.
+		/// </summary>
+		void OnListItemClick(object sender, AdapterView.ItemClickEventArgs e)
+		{
+			TableItem item = tableItems[e.Position];
+			if (item.DT != "M")
+			{
+				return;
+			}
+			this_file = item.Filename;
+			if (File.Exists(GlobalVars.pdfDirectory + "/" + this_file))
+			{
+				showMedia();
+				return;
+			}
+			var url = new Uri(GlobalVars.downloads + "apps/media/" + this_file);
+			these_bytes = Activate.GetResponseSize(url);
+			new AlertDialog.Builder(this)
+				.SetTitle("Media")
+				.SetMessage("Download " + this_file + " (" + SCTools.Filesize(these_bytes) + ")")
+				.SetNegativeButton("Cancel", (o, args) => cancelDownload())
+				.SetPositiveButton("OK", (o, args) => downloadMedia(url))
+				.Show();
+		}
 		public void cancelDownload()
 		{
 			Toast.MakeText(this, "Cancelled.", ToastLength.Short).Show();

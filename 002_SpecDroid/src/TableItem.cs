@@ -3,14 +3,10 @@ using System.Collections.Generic;
 
 using Android.Content;
 using Android.Runtime;
-using Android.Support.V4.Graphics;
 using Android.Views;
 using Android.Util;
-using Android.Text;
 using Android.Graphics;
 using Android.Widget;
-using Android.Speech;
-using Android.Telephony;
 using Android.Net;
 using Android.OS;
 using Android.App;
