@@ -17,7 +17,7 @@ namespace Device
     public class Device
     {
         readonly Assembly _app;
-        int _toastsSeen;
+        int _toastsSeen, _viewedSeen;
 
         public Device(Assembly app) { _app = app; }
 
@@ -25,7 +25,7 @@ namespace Device
         public string Start(string link = null)
         {
             Host.Reset();
-            _toastsSeen = 0;
+            _toastsSeen = _viewedSeen = 0;
             Host.Launch(_app, link);
             Host.WaitIdle();
             return Screen();
@@ -90,7 +90,8 @@ namespace Device
             var activity = Host.Current;
             text.AppendLine(activity == null ? "== (no activity) ==" : "== " + activity.Title + " (" + activity.GetType().Name + ") ==");
             if (activity?.ContentView != null) Describe(activity.ContentView, text, "");
-            foreach (var intent in Host.Viewed) text.AppendLine("-- viewer: " + intent.Data + " (" + intent.Type + ")");
+            foreach (var intent in Host.Viewed.Skip(_viewedSeen)) text.AppendLine("-- viewer: " + intent.Data + " (" + intent.Type + ")");
+            _viewedSeen = Host.Viewed.Count;
             if (Host.CurrentDialog is AlertDialog dialog)
             {
                 var buttons = string.Concat(dialog.Buttons.OrderBy(b => b.Key).Select(b => " [" + b.Value.Text + "]"));
