@@ -27,12 +27,13 @@ namespace SpecDroid
         public List<List<string>> children_ids = new List<List<string>>();
         /// <summary>
         /// The static table and filter values outlive the activity, so the query reruns only when
-        /// range, sub-range or the discontinued setting has changed, or RID is still 0.
+        /// range, sub-range, region or the discontinued setting has changed, or RID is still 0.
         /// </summary>
         public static DataTable dt = new DataTable();
         public static int CPID=0;
         public static int RID=0;
         public static int SRID=0;
+        public static int RGID=0;
         public static int DISCONTINUED=0;
         public static int NewRID;
         public static int NewSRID;
@@ -54,16 +55,18 @@ namespace SpecDroid
           Ctxt.Text = "Competitors";
           int CurRID=SCTools.UserRange_ID();
           int CurSRID=SCTools.UserSubRange_ID();
+          int CurRGID=SCTools.UserRegion_ID();
           int CurDISCONTINUED=SCTools.UserDiscontinued();
           CPID=SCTools.UserCompetitor_ID();
           // When nothing changed the earlier dt is reused, but groups and children are instance
           // lists and are rebuilt from it.
-          if (RID != CurRID || RID==0 || CurDISCONTINUED != DISCONTINUED || SRID != CurSRID) {
+          if (RID != CurRID || RID==0 || CurDISCONTINUED != DISCONTINUED || SRID != CurSRID || RGID != CurRGID) {
               int SubR=SCTools.UserSubRange_ID();
               if (SubR!=0)
                    this.Title = "Competitors " + SCTools.Sub_Range(SubR);
               RID = CurRID;
               SRID=CurSRID;
+              RGID=CurRGID;
               DISCONTINUED=CurDISCONTINUED;
               dt.Clear();
               int Discontinued=DISCONTINUED;

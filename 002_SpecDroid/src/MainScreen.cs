@@ -129,7 +129,7 @@ namespace SpecDroid
 		}
 
 		// The views are released on pause and bound again on resume, with Click handlers removed.
-		// This keeps handlers from piling up across resumes. _settingsButton is not released here.
+		// This keeps handlers from piling up across resumes.
 		protected override void OnPause()
 		{
 			base.OnPause();
@@ -142,6 +142,7 @@ namespace SpecDroid
 			this.DisposeObject(ref _searchButton, button => button.Click -= SearchButtonOnClick);
 			this.DisposeObject(ref _activateButton, button => button.Click -= BtActivate_Click);
 			this.DisposeObject(ref _libraryButton, button => button.Click -= LibraryButtonOnClick);
+			this.DisposeObject(ref _settingsButton, button => button.Click -= SettingsButtonOnClick);
 		}
 		protected override void OnResume()
 		{

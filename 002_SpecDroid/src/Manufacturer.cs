@@ -16,6 +16,7 @@ namespace SpecDroid
         public static List<string> tableItems2 = new List<string>();
         public static List<string> tableValues2 = new List<string>();
         public static int SRID = 0;
+        public static string Filter = "";
         public static int NewSRID;
         readonly ActivityTracker _activityTracker = new ActivityTracker();
         List<string> tableItems = new List<string>();
@@ -44,9 +45,11 @@ namespace SpecDroid
 
             var new_SRID = SCTools.UserSubRange_ID();
             string SQL = "";
-            if (Manufacturer.SRID != new_SRID || new_SRID == 0)
+            var filter = SCTools.UserRegion_ID() + "|" + SCTools.UserRange_ID() + "|" + SCTools.UserDiscontinued();
+            if (Manufacturer.SRID != new_SRID || new_SRID == 0 || Manufacturer.Filter != filter)
             {
                 Manufacturer.SRID = new_SRID;
+                Manufacturer.Filter = filter;
                 int iUserDisco = SCTools.UserDiscontinued();
                 if (sub_range_id == 0)
                 {

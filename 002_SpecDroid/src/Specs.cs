@@ -62,8 +62,8 @@ namespace SpecDroid
 		protected override void OnCreate (OS.Bundle bundle)
 		{
 			base.OnCreate (bundle);
-			// Finish() does not return, so the rest of OnCreate still runs after the Expired
-			// activity is started.
+			// Nothing more is loaded once the Expired activity is started: the background fetch
+			// would race Expired's wipe of the database.
 			if (SCTools.CHKEXP())
 			{
 				Console.WriteLine("EXPIRED!!!");
@@ -71,6 +71,7 @@ namespace SpecDroid
 				intent.AddFlags(ActivityFlags.ClearTop | ActivityFlags.NewTask);
 				StartActivity(intent);
 				Finish();
+				return;
 			}
 
 			string or = current_orientation();
@@ -183,20 +184,21 @@ namespace SpecDroid
 			// The stored imperial flag 1 maps to uomMode 2; anything else maps to 1.
 			int newuomMode = 1;
 			string newLID = SCTools.UserLanguage_ID();
+			int newRGID = SCTools.UserRegion_ID();
 			if (SCTools.UserImperial() == 1)
 			{
 				newuomMode = 2;
 			}
-			// Any change in main machine, either competitor, unit mode or language forces a full
-			// rebuild of dt; otherwise the cached table is reused.
-			if (newCPID != CPID || newMID != MID || newCPID2 != CPID2 || uomMode != newuomMode || newLID != LID)
+			// Any change in main machine, either competitor, unit mode, language or region forces a
+			// full rebuild of dt; otherwise the cached table is reused.
+			if (newCPID != CPID || newMID != MID || newCPID2 != CPID2 || uomMode != newuomMode || newLID != LID || newRGID != RGID)
 			{
 				dt.Clear();
 				uomMode = newuomMode;
 				MID = newMID;
 				CPID = newCPID;
 				CPID2 = newCPID2;
-				RGID = SCTools.UserRegion_ID();
+				RGID = newRGID;
 				LID = newLID;
 
 				Console.WriteLine("CPID = " + CPID.ToString() + " - CPID2 = " + CPID2.ToString());
