@@ -22,7 +22,7 @@ namespace Android.App
         static int _outstanding, _running;
 
         public static Assembly App { get; private set; }
-        public static string AppDir => Path.GetDirectoryName(App.Location);
+        public static string AppDir => Path.GetDirectoryName(new Uri(App.CodeBase).LocalPath);
         public static readonly List<Activity> Stack = new List<Activity>();
         public static readonly List<Dialog> Dialogs = new List<Dialog>();
         public static readonly List<string> Toasts = new List<string>();
