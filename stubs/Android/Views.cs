@@ -61,7 +61,6 @@ namespace Android.Views
         public Color BackgroundColor { get; private set; }
         public int[] Padding { get; private set; } = new int[4];
         public Android.OS.IBinder WindowToken { get; } = new Android.OS.Binder();
-        public bool IsFocused => (Context as Activity)?.CurrentFocus == this;
 
         public event EventHandler Click;
         public event EventHandler<TouchEventArgs> Touch;
