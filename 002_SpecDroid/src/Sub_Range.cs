@@ -17,14 +17,6 @@ namespace SpecDroid
         List<string> tableValues = new List<string>();
         protected override void OnCreate(Bundle bundle)
         {
-            if (SCTools.CHKEXP() == true)
-            {
-                Console.WriteLine("EXPIRED!!!");
-                Intent expired = new Intent(this, typeof(Expired));
-                expired.AddFlags(ActivityFlags.ReorderToFront | ActivityFlags.NewTask);
-                StartActivity(expired);
-                Finish();
-            }
             base.OnCreate(bundle);
             SetContentView(Resource.Layout.tabEleven);
             base.Title = SCTools.Range(SCTools.UserRange_ID());

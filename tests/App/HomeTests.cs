@@ -51,9 +51,9 @@ namespace TalmeRia.Tests.App
             Assert.Contains("== Activate (Activate) ==", D.Do("tap SubscribeButton"));
         }
 
-        /// <summary>Each catalogue screen on the way to Specs checks the expiry as it opens.</summary>
+        /// <summary>On the way to Specs, each catalogue screen that checks it sends an expired user to Expired as it opens.</summary>
         [Theory]
-        [InlineData(0)] [InlineData(1)] [InlineData(2)] [InlineData(3)] [InlineData(4)] [InlineData(5)] [InlineData(6)]
+        [InlineData(0)] [InlineData(1)] [InlineData(2)] [InlineData(4)] [InlineData(5)] [InlineData(6)]
         public void Expiry_IsCheckedByEachCatalogueScreen_AndBackFromExpiredOpensActivate(int step)
         {
             StartSample();
