@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading.Tasks;
 using TalmeRia.App.Common;
 using TalmeRia.App.Common.Activation;
@@ -95,14 +93,5 @@ namespace TalmeRia.Tests.Library
         /// <summary>The activation server stand-in, started once in this process on a free port.</summary>
         public static readonly Lazy<string> ServerUrl = new Lazy<string>(() =>
             "http://127.0.0.1:" + new ActivationServer.Server(AppDomain.CurrentDomain.BaseDirectory).Start(0));
-
-        public static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
     }
 }

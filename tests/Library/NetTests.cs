@@ -18,7 +18,7 @@ namespace TalmeRia.Tests.Library
         /// <summary>Answers one request with the status and body that answer gives; returns the base URL.</summary>
         private static string ServeOnce(Func<HttpListenerRequest, string, (int Status, string Body)> answer)
         {
-            var url = $"http://127.0.0.1:{Fake.FreePort()}/";
+            var url = $"http://127.0.0.1:{ActivationServer.Server.FreePort()}/";
             var listener = new HttpListener();
             listener.Prefixes.Add(url);
             listener.Start();
@@ -72,7 +72,7 @@ namespace TalmeRia.Tests.Library
         public async Task Caller_answers_null_when_the_server_cannot_be_reached()
         {
             var fake = new Fake();
-            var caller = new ActivationServiceCaller(fake, new WebClient($"http://127.0.0.1:{Fake.FreePort()}"));
+            var caller = new ActivationServiceCaller(fake, new WebClient($"http://127.0.0.1:{ActivationServer.Server.FreePort()}"));
 
             Assert.Null(await caller.GetAuthenticationSources());
             Assert.Null(await caller.UseCode("ABC"));
