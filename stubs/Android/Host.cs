@@ -101,7 +101,7 @@ namespace Android.App
                 intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(link));
             else
                 intent = new Intent(Application.Context, ActivityTypes().First(t => Attr(t)?.MainLauncher == true));
-            Post(() => StartActivity(intent, intent.Component ?? Resolve(intent)));
+            Post(() => Application.Context.StartActivity(intent));
         }
 
         public static void Load(Assembly app)

@@ -63,7 +63,8 @@ namespace Android.Views
         public Android.OS.IBinder WindowToken { get; } = new Android.OS.Binder();
 
         public event EventHandler Click;
-        public event EventHandler<TouchEventArgs> Touch;
+        /// <summary>The stand-in device has no touch screen, so no touch is ever raised.</summary>
+        public event EventHandler<TouchEventArgs> Touch { add { } remove { } }
         public event EventHandler<FocusChangeEventArgs> FocusChange;
 
         public T FindViewById<T>(int id) where T : View => (T)Find(id);
@@ -84,8 +85,6 @@ namespace Android.Views
             Click?.Invoke(this, EventArgs.Empty);
             return Click != null;
         }
-
-        public void DispatchTouch() => Touch?.Invoke(this, new TouchEventArgs(true));
 
         public bool RequestFocus()
         {
