@@ -83,11 +83,19 @@ namespace SpecDroid
 
         /// <summary>
         /// The size from a HEAD request. The call runs on the pool, so the UI thread that waits for
-        /// it does not block the context the call would resume on.
+        /// it does not block the context the call would resume on. A host that does not answer
+        /// gives 0, an unknown size, as no length does; the download then tells of the failure.
         /// </summary>
         internal static double GetResponseSize(Uri url)
         {
-            return Task.Run(() => WebClient.GetDownloadByteSizeAsync(url)).Result;
+            try
+            {
+                return Task.Run(() => WebClient.GetDownloadByteSizeAsync(url)).Result;
+            }
+            catch (AggregateException)
+            {
+                return 0;
+            }
         }
 
         private void All_done(Activity activity)
@@ -384,13 +392,14 @@ namespace SpecDroid
 
             var authenticationResponse =
                 await ActivationServiceCaller.UseLogin(_currentAuthorizer, username, password);
-            if (authenticationResponse.IsAuthorized)
+            // No response (null) is a server that did not answer.
+            if (authenticationResponse != null && authenticationResponse.IsAuthorized)
             {
                 HandleActivationResponse(this, authenticationResponse.Activation);
             }
             else
             {
-                Toast.MakeText(this, authenticationResponse.Message, ToastLength.Long).Show();
+                Toast.MakeText(this, authenticationResponse?.Message ?? "Sorry, the server is currently unavailable.", ToastLength.Long).Show();
                 ReleaseInputs();
             }
         }
@@ -474,6 +483,7 @@ namespace SpecDroid
         public void DownloadMedia(Uri url, Activity activity, string this_size)
         {
             _downloading = true;
+            _downloadBytes = -1;
             #region PROGRESS_SETUP
 
             _downloadProgressDialog = new ProgressDialog(activity)
@@ -505,6 +515,16 @@ namespace SpecDroid
                 downloadClient.DownloadProgressChanged += DownloadProgressCallback;
                 downloadClient.DownloadFileCompleted += delegate (object sender, AsyncCompletedEventArgs e)
                 {
+                    // A failed download installs nothing: the dialog closes and the user is told.
+                    if (e.Error != null)
+                    {
+                        activity.RunOnUiThread(() =>
+                        {
+                            DisposeProgressDialog(ref _downloadProgressDialog);
+                            lbUpgrade.Text = @"Sorry, the server is currently unavailable." + "\r\n\r\n" + "Please try again later.";
+                        });
+                        return;
+                    }
                     activity.RunOnUiThread(() =>
                     {
                         DisposeProgressDialog(ref _downloadProgressDialog);
@@ -530,7 +550,20 @@ namespace SpecDroid
         private async void PerformBackgroundOp(string newZip, string newDb, Activity activity)
         {
             //Open on own thread and wait for thread to finish
-            await Task.Run(() => BackgroundOperation(newZip, newDb));
+            try
+            {
+                await Task.Run(() => BackgroundOperation(newZip, newDb));
+            }
+            catch (Exception)
+            {
+                // BackgroundOperation has logged the error; the install dialog closes and the user is told.
+                activity.RunOnUiThread(() =>
+                {
+                    DisposeProgressDialog(ref _installProgressDialog);
+                    activity.FindViewById<TextView>(Resource.Id.lbUpgrade).Text = @"Sorry, the activation could not be installed." + "\r\n\r\n" + "Please try again later.";
+                });
+                return;
+            }
 
             //Finish
             All_done(activity);
@@ -559,7 +592,7 @@ namespace SpecDroid
                 throw;
             }
 
-            Task.Delay(200);
+            Task.Delay(200).Wait();
 
             //update talmeriamaster with new OEM id
 
@@ -589,13 +622,14 @@ namespace SpecDroid
                 bytesToDownload = _downloadBytes;
             }
 
-            var percentageProgressValue = (Int32)(e.BytesReceived * 100 / bytesToDownload);
+            // Without a length the progress stays at 0; the dialog is gone once the screen has stopped.
+            var percentageProgressValue = bytesToDownload > 0 ? (Int32)(e.BytesReceived * 100 / bytesToDownload) : 0;
 
             if (percentageProgressValue == 100)
             {
-                _downloadProgressDialog.Dismiss();
+                _downloadProgressDialog?.Dismiss();
             }
-            else
+            else if (_downloadProgressDialog != null)
             {
                 _downloadProgressDialog.Progress = percentageProgressValue;
             }

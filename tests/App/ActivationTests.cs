@@ -1,6 +1,9 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Android.App;
+using Android.Content;
 using SpecDroid;
 using TalmeRia.App.Common.Activation;
 using Xunit;
@@ -57,6 +60,54 @@ namespace TalmeRia.Tests.App
             Assert.Equal("8,Sample Corp,1", Rows(SCTools.dtMaster("select * from OEM")));
             Assert.Equal(new[] { "8", "eng", "master" }, Directory.GetFiles(Config).Select(Path.GetFileName).OrderBy(f => f));
             Assert.Equal("8", User("CID"));
+        }
+
+        [Fact]
+        public void Accepted_WithoutALength_InstallsEvenWhenActivateIsLeftDuringTheDownload()
+        {
+            using var host = new UnsizedHost();
+            host.Gate.Reset();
+            D.Start();
+            D.Do("tap szActivate");
+            Answer(new ActivationResponse { Filename = "sample", Version = "2.1", Corporate = "Sample Corp", CorporateId = 8 });
+            Assert.Contains("-- dialog: Corporate Activation: Activate now?  (0 B) [Cancel] [OK]", D.Screen());
+            // OK, then another screen over Activate while the download waits for its second half.
+            Host.Run(() =>
+            {
+                ((AlertDialog)Host.CurrentDialog).Press(AlertDialog.ButtonPositive);
+                Application.Context.StartActivity(new Intent(Application.Context, typeof(Facebook)));
+            });
+
+            host.Gate.Set();
+            for (var deadline = DateTime.UtcNow.AddSeconds(10); !D.Screen().Contains("Sample Corp Edition"); Thread.Sleep(50))
+                Assert.True(DateTime.UtcNow < deadline, D.Screen());
+            Assert.Equal("8", User("CID"));
+        }
+
+        [Fact]
+        public void Accepted_ABrokenDownloadOrACorruptVault_InstallsNothingAndSaysSo()
+        {
+            using (new UnsizedHost { Broken = true })
+            {
+                D.Start();
+                D.Do("tap szActivate");
+                Answer(new ActivationResponse { Filename = "sample", Version = "2.1", Corporate = "Sample Corp", CorporateId = 8 });
+                Assert.Contains("[lbUpgrade] Sorry, the server is currently unavailable.", D.Do("ok"));
+            }
+            var corrupt = Output + "apps/vault/corrupt.zip";
+            File.WriteAllText(corrupt, "not a zip archive");
+            try
+            {
+                D.Start();
+                D.Do("tap szActivate");
+                Answer(new ActivationResponse { Filename = "corrupt", Version = "2.1", Corporate = "Sample Corp", CorporateId = 8 });
+                var screen = D.Do("ok");
+                Assert.Contains("[lbUpgrade] Sorry, the activation could not be installed.", screen);
+                Assert.DoesNotContain("-- dialog", screen);
+            }
+            finally { File.Delete(corrupt); }
+            Assert.Equal("0", Rows(SCTools.dtMaster("select CID from OEM")));
+            Assert.Equal("0", User("CID"));
         }
 
         [Fact]

@@ -3,8 +3,11 @@ using System.Data;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Text;
 using System.Threading;
 using Android.App;
 using SpecDroid;
@@ -122,6 +125,52 @@ namespace TalmeRia.Tests.App
 
         /// <summary>The lines of a list as the device shows them, from the given row.</summary>
         protected static string List(params string[] rows) => string.Join("\n", rows.Select((r, i) => "  " + i + ": " + r)) + "\n";
+
+        /// <summary>
+        /// A download host of the test's own for the files beside the tests: it sends no length (the body ends when
+        /// the connection closes), half of the file, then the rest once Gate is open, or it resets the connection
+        /// when Broken is set.
+        /// </summary>
+        protected sealed class UnsizedHost : IDisposable
+        {
+            readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
+            readonly string _downloads = GlobalVars.downloads;
+            public readonly ManualResetEventSlim Gate = new ManualResetEventSlim(true);
+            public bool Broken;
+
+            public UnsizedHost()
+            {
+                _listener.Start();
+                new Thread(() => { try { while (true) Send(_listener.AcceptSocket()); } catch (Exception) { } }) { IsBackground = true }.Start();
+                GlobalVars.downloads = "http://127.0.0.1:" + ((IPEndPoint)_listener.LocalEndpoint).Port + "/";
+            }
+
+            void Send(Socket socket)
+            {
+                var request = new byte[4096];
+                var words = Encoding.ASCII.GetString(request, 0, socket.Receive(request)).Split(' ');
+                socket.Send(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nConnection: close\r\n\r\n"));
+                if (words[0] == "GET")
+                {
+                    var bytes = File.ReadAllBytes(Output + words[1].TrimStart('/'));
+                    socket.Send(bytes, bytes.Length / 2, SocketFlags.None);
+                    if (Broken) socket.LingerState = new LingerOption(true, 0);
+                    else
+                    {
+                        Gate.Wait();
+                        socket.Send(bytes, bytes.Length / 2, bytes.Length - bytes.Length / 2, SocketFlags.None);
+                    }
+                }
+                socket.Close();
+            }
+
+            public void Dispose()
+            {
+                GlobalVars.downloads = _downloads;
+                Gate.Set();
+                _listener.Stop();
+            }
+        }
 
         /// <summary>Waits for Expired's wipe (a pool thread): the database file and the live OEM row gone.</summary>
         protected static void Killed(string db)
