@@ -112,10 +112,11 @@ namespace SpecDroid
 			string s = SCTools.Range(SCTools.UserRange_ID());
 			Window.SetTitle(s);
 			// fetchData runs database queries off the UI thread; dataLoaded touches views, so it
-			// must be posted back with RunOnUiThread.
+			// must be posted back with RunOnUiThread. A restart while loading waits for the load
+			// before it, since both fill the same static table and list.
 			ThreadPool.QueueUserWorkItem(o => 
 			{
-				fetchData();
+				lock (tableItems) fetchData();
 				RunOnUiThread(() => 
 				{
 					dataLoaded(); 
@@ -154,18 +155,21 @@ namespace SpecDroid
 		public override bool OnKeyDown(Keycode keyCode, KeyEvent e)
 		{
 			// Back removes one competitor per press, the second before the first, and stores 0 so
-			// the next load shows one column fewer.
+			// the next load shows one column fewer. dt still holds that competitor's values and
+			// media, so MID 0 makes the next load rebuild it.
 			if (keyCode == Keycode.Back)
 			{
 				if (CPID2 != 0) 
 				{
 					CPID2 = 0;
+					MID = 0;
 					SQL = "update UserSettings set Competitor_ID2 = '0' ";
 					SCTools.UpdateDB(SQL);
 				}
 				else if (CPID != 0) 
 				{
 					CPID = 0;
+					MID = 0;
 					SQL = "update UserSettings set Competitor_ID = '0' ";
 					SCTools.UpdateDB(SQL);
 				}
@@ -613,7 +617,7 @@ namespace SpecDroid
 			lv.ItemClick += OnListItemClick;
 			lv.RefreshDrawableState ();
 
-			PD.Hide ();
+			PD.Dismiss ();
 
 			var btnChange = FindViewById<Button>(Resource.Id.specCompSwitch);
 			btnChange.SetBackgroundColor (Color.Lime);
@@ -677,13 +681,30 @@ namespace SpecDroid
 			PD.Show();
 
 			// The file is written under the name in this_file, which must be set before this call.
+			// Each download is saved once, even a file downloaded again after the Library deleted it.
+			last_file = "";
 			string dest = GlobalVars.pdfDirectory + "/" + this_file;
 			var client = new WebClient();
 			client.DownloadProgressChanged += new DownloadProgressChangedEventHandler(DownloadProgressCallback);
 			client.DownloadFileCompleted += (e,o) => 
 			{
+				// A failed download is neither saved nor opened, and its partial file is removed so
+				// that the row offers it again.
+				if (o.Error != null)
+				{
+					File.Delete(dest);
+					Downloading = false;
+					RunOnUiThread(() => 
+					{
+						PD.Dismiss ();
+						Toast.MakeText (this, "Download failed.", ToastLength.Short).Show ();
+					});
+					return;
+				}
+				// Without a length no progress reaches 100%, so the dialog closes here too.
 				RunOnUiThread(() => 
 				{
+					PD.Dismiss ();
 					Toast.MakeText (this, "Download Complete", ToastLength.Short).Show ();
 				});
 
@@ -700,7 +721,8 @@ namespace SpecDroid
 		{
 
 			// When the header is missing, the length is read once from the response headers and
-			// cached in _downloadBytes until showMedia resets it to -1.
+			// cached in _downloadBytes until showMedia resets it to -1; with no length at all the
+			// progress stays at 0.
 			Int64 bytes_total = e.TotalBytesToReceive;
 			// If the server doesn't send the 'Content-Length' header 'TotalBytesToReceive' wil be -1. 
 			if (bytes_total < 0) 
@@ -711,7 +733,7 @@ namespace SpecDroid
 				}
 				bytes_total = _downloadBytes;
 			}
-			int percentage = (int)((e.BytesReceived * 100)/bytes_total);
+			int percentage = bytes_total > 0 ? (int)((e.BytesReceived * 100)/bytes_total) : 0;
 			// At 100% the dialog is closed and the file is saved to Saved_Media; comparing with
 			// last_file keeps repeated 100% callbacks from inserting the same file twice.
 			if (percentage == 100) 
@@ -882,12 +904,14 @@ namespace SpecDroid
 		/// <summary>
 		/// Looks ahead from the row after Rownumber and returns true when an "N" or "A" row comes
 		/// before the next header of the same or a higher level. E.g. after an "H" row, a following
-		/// "H" or "S" returns false, while a "U" row moves the search down a level.
+		/// "H" or "S" returns false, while its "U" rows are looked through, and a "U" ends only the
+		/// search of a "U".
 		/// </summary>
 		public bool HasData(int Rownumber, string This_DataType)
 		{
 
 			bool Stop = false;
+			string Start_DataType = This_DataType;
 			int i = 0;
 			foreach(DataRow dr in dt.Rows)
 			{
@@ -922,7 +946,7 @@ namespace SpecDroid
 						}
 						else if (This_DataType == "U")
 						{
-							if ((Next_DataType == "S" ) || ( Next_DataType == "H") || ( Next_DataType == "U"))
+							if ((Next_DataType == "S" ) || ( Next_DataType == "H") || ( Next_DataType == "U" && Start_DataType == "U"))
 							{
 								Stop = false;
 								break;

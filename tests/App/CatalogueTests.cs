@@ -60,6 +60,9 @@ namespace TalmeRia.Tests.App
             Assert.Contains("[listView1] list:\n" + List("BW 150*** | T4 | SIV"), D.Do("pick listView1 0"));
             Back(2);
             Assert.Contains("[listView1] list:\n" + List("AX 180 | T3 | SIIIA", "AX 210 | T4 | SV"), Go("pick ListView1 0", "pick listView1 0"));
+            // A name that is not stored encoded reads as no name, never as an error's message.
+            SCTools.UpdateDB("update Machine_Header set Model = 'AX 180' where Machine_ID = 3");
+            Assert.Contains("[listView1] list:\n" + List("T3 | SIIIA", "AX 210 | T4 | SV"), Go("back", "pick listView1 0"));
         }
 
         [Fact]
@@ -79,7 +82,7 @@ namespace TalmeRia.Tests.App
         }
 
         [Fact]
-        public void SpecsAndCompetitors_FollowTheRegion()
+        public void SpecsAndCompetitors_FollowTheRegion_AndARemovedCompetitorLeavesNoTrace()
         {
             StartSample();
             string[] ToB220(int region) => new[] { "tap szSearch", "pick listView1 " + region, "pick ListView1 1", "pick listView1 0", "pick ListView1 2", "pick listView1 1", "pick listView1 0" };
@@ -89,6 +92,10 @@ namespace TalmeRia.Tests.App
             Back(8);
             Assert.Contains("Rated power | 122 (kW)", Go(ToB220(1)));
             Assert.Contains("  1: CORVAN\n    1.0: C 200 | T4i\n", D.Do("tap specCompSwitch"));
+            // Back removes the competitor: B 220 alone again, without its values or media.
+            Assert.Contains("ARDEN WORKS AX 210 MEDIA", D.Do("child expandableListView2 0 0"));
+            Assert.Contains("[ListView1] list:\n" + List("ENGINE", "Rated power | 122 (kW)", "Engine model | BM-4.8", "DIMENSIONS AND WEIGHTS", "WEIGHTS",
+                "Operating weight | 22300 (kg)", " "), Go("back", "back", "pick listView1 0"));
         }
 
         [Fact]
@@ -141,6 +148,36 @@ namespace TalmeRia.Tests.App
             Assert.Contains("-- toast: Cancelled.", D.Do("cancel"));
             Assert.Equal(1, SCTools.ExecuteSqlIntoDataTable("select * from Saved_Media").Rows.Count);
             Assert.False(File.Exists(Path.Combine(Pdf, "AX210_front.png")));
+
+            // Deleted in the Library and downloaded again, the file is listed again.
+            Go("pick ListView1 9", "hold listView1 0", "ok", "back", "pick ListView1 9");
+            Assert.Contains("[listView1] list:\n" + List("Arden Works AX 210 Brochure (" + size + " pdf)"), D.Do("ok"));
+        }
+
+        [Fact]
+        public void MediaRow_ABrokenOrUnansweredDownloadIsNeitherKeptNorOpened_AndOneWithoutALengthCompletes()
+        {
+            StartSample();
+            Go(ToSpecs());
+            using var host = new UnsizedHost { Broken = true };
+            Assert.Contains("-- dialog: Media: Download AX210_brochure.pdf (0 B) [Cancel] [OK]", D.Do("pick ListView1 9"));
+            var specs = D.Do("ok");
+            Assert.Contains("== Excavators (Specs) ==", specs);
+            Assert.Contains("-- toast: Download failed.", specs);
+            Assert.DoesNotContain("-- dialog", specs);
+            Assert.False(File.Exists(Path.Combine(Pdf, "AX210_brochure.pdf")));
+
+            host.Broken = false;
+            D.Do("pick ListView1 9");
+            var library = D.Do("ok");
+            Assert.Contains("== Media Library (Library) ==", library);
+            Assert.Contains("-- toast: Download Complete", library);
+            Assert.Equal(File.ReadAllBytes(Output + "apps/media/AX210_brochure.pdf"), File.ReadAllBytes(Path.Combine(Pdf, "AX210_brochure.pdf")));
+
+            // A host that does not answer: the size is unknown and the download fails.
+            GlobalVars.downloads = "http://127.0.0.1:" + ActivationServer.Server.FreePort() + "/";
+            Assert.Contains("-- dialog: Media: Download AX210_front.png (0 B) [Cancel] [OK]", Go("back", "pick ListView1 10"));
+            Assert.Contains("-- toast: Download failed.", D.Do("ok"));
         }
     }
 }
