@@ -1,5 +1,6 @@
 using System;
 using Android.App;
+using Android.Content;
 using Android.OS;
 using Android.Webkit;
 using Android.Widget;
@@ -29,6 +30,24 @@ namespace SpecDroid
             }
             Window.SetTitle(machinemodel);
             String pdfFilePath = GlobalVars.pdfDirectory + "/" + Filename;
+            // A WebView renders no PDF, so a PDF goes to the device's viewer, as the Library hands
+            // it over, and this screen closes.
+            if (SCTools.GetFileExtension(Filename).ToLower() == "pdf")
+            {
+                Intent pdfOpenIntent = new Intent(Intent.ActionView);
+                pdfOpenIntent.SetDataAndType(Android.Support.V4.Content.FileProvider.GetUriForFile(Application.Context, "com.talmeria.fileprovider", new Java.IO.File(pdfFilePath)), "application/pdf");
+                pdfOpenIntent.SetFlags(ActivityFlags.GrantReadUriPermission);
+                try
+                {
+                    StartActivity(pdfOpenIntent);
+                }
+                catch (ActivityNotFoundException)
+                {
+                    Toast.MakeText(this, "No Application Available to View PDF", ToastLength.Long).Show();
+                }
+                Finish();
+                return;
+            }
 
             WebView webView = FindViewById <WebView>(Resource.Id.wv1);
             if (webView != null) {

@@ -52,6 +52,12 @@ namespace TalmeRia.Tests.App
 
             SCTools.UpdateDB("update UserSettings set Filename = 'notes.txt'");
             Assert.Contains("== notes.txt (Media) ==", D.Do("start Media"));
+
+            File.Copy(Media("AX210_brochure.pdf"), Path.Combine(Pdf, "AX210_brochure.pdf"));
+            SCTools.UpdateDB("update UserSettings set Filename = 'AX210_brochure.pdf'");
+            var pdf = D.Do("start Media");
+            Assert.Contains("-- viewer: content://com.talmeria.fileprovider/pdf/AX210_brochure.pdf (application/pdf)", pdf);
+            Assert.DoesNotContain("Brochure (Media)", pdf);
         }
 
         [Fact]
