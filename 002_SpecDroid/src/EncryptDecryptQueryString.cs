@@ -16,18 +16,20 @@ namespace SpecDroid
             try
             {
                 key = System.Text.Encoding.UTF8.GetBytes(sEncryptionKey);
-                DESCryptoServiceProvider des = new DESCryptoServiceProvider();
+                using DESCryptoServiceProvider des = new DESCryptoServiceProvider();
                 inputByteArray = Convert.FromBase64String(stringToDecrypt);
-                MemoryStream ms = new MemoryStream();
-                CryptoStream cs = new CryptoStream(ms, des.CreateDecryptor(key, IV), CryptoStreamMode.Write);
+                using MemoryStream ms = new MemoryStream();
+                using ICryptoTransform decryptor = des.CreateDecryptor(key, IV);
+                using CryptoStream cs = new CryptoStream(ms, decryptor, CryptoStreamMode.Write);
                 cs.Write(inputByteArray, 0, inputByteArray.Length);
                 cs.FlushFinalBlock();
                 Encoding encoding = Encoding.UTF8;
                 return encoding.GetString(ms.ToArray());
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
-                return ex.Message;
+                // What cannot be read or written gives no text, never the error's message.
+                return "";
             }
         }
 
@@ -36,17 +38,19 @@ namespace SpecDroid
             try
             {
                 key = System.Text.Encoding.UTF8.GetBytes(SEncryptionKey);
-                DESCryptoServiceProvider des = new DESCryptoServiceProvider();
+                using DESCryptoServiceProvider des = new DESCryptoServiceProvider();
                 byte[] inputByteArray = Encoding.UTF8.GetBytes(stringToEncrypt);
-                MemoryStream ms = new MemoryStream();
-                CryptoStream cs = new CryptoStream(ms, des.CreateEncryptor(key, IV), CryptoStreamMode.Write);
+                using MemoryStream ms = new MemoryStream();
+                using ICryptoTransform encryptor = des.CreateEncryptor(key, IV);
+                using CryptoStream cs = new CryptoStream(ms, encryptor, CryptoStreamMode.Write);
                 cs.Write(inputByteArray, 0, inputByteArray.Length);
                 cs.FlushFinalBlock();
                 return Convert.ToBase64String(ms.ToArray());
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
-                return ex.Message;
+                // What cannot be read or written gives no text, never the error's message.
+                return "";
             }
         }
     }
