@@ -147,7 +147,7 @@ namespace SpecDroid
             expandableListView.SetAdapter(expListAdapter);
             expandableListView.ChildClick += HandleSelect;
             expandableListView.RefreshDrawableState();
-            PD.Hide();
+            PD.Dismiss();
         }
 
         /// <summary>

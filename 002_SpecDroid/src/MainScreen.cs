@@ -97,18 +97,11 @@ namespace SpecDroid
 			int w = Resources.DisplayMetrics.WidthPixels;
 			Console.WriteLine(h.ToString() + "x" + w.ToString());
 
-			// The layout is inflated before SetTheme and base.OnCreate, which is the order this
-			// code relies on. The padding lookup below needs szVersion to exist, so it must come
-			// after this call.
-			SetContentView(Resource.Layout.main_activity);
+			// The theme is set before the layout is inflated, so that its views take it. The padding
+			// lookup below needs szVersion to exist, so it comes after the layout.
 			if (portrait || reverse)
 			{
 				SetTheme(Resource.Style.Theme_Home_Portrait);
-				// Tall portrait screens, more than 800 pixels high, get 30 pixels of top padding
-				// on the edition text.
-				if (h > 800) {
-					FindViewById<TextView>(Resource.Id.szVersion).SetPadding(0, 30, 0, 0);
-				}
 			}
 			else
 			{
@@ -118,6 +111,12 @@ namespace SpecDroid
 					SetTheme(Resource.Style.Theme_Home_Layout);
 				else
 					SetTheme(Resource.Style.Theme_Home_Layout2);
+			}
+			SetContentView(Resource.Layout.main_activity);
+			// Tall portrait screens, more than 800 pixels high, get 30 pixels of top padding
+			// on the edition text.
+			if ((portrait || reverse) && h > 800) {
+				FindViewById<TextView>(Resource.Id.szVersion).SetPadding(0, 30, 0, 0);
 			}
 			#endregion
 

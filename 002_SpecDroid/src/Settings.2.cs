@@ -60,8 +60,8 @@ namespace SpecDroid
         public static string SQL = "";
         int CID;
         /// <summary>
-        /// Static, so it outlives this activity. If the current CID matches no row, the value from
-        /// an earlier visit, or 0, stays checked.
+        /// Static, so it outlives this activity. It is set anew on each visit: -1, and no row
+        /// checked, when the current CID matches none.
         /// </summary>
         static int selectedRow = 0;
 
@@ -96,6 +96,7 @@ namespace SpecDroid
             // tableItems and tableValues are filled in step, so one list position indexes both;
             // iloop tracks that position.
             int iloop = 0;
+            selectedRow = -1;
             foreach (DataRow row in dt.Rows)
             {
                 // Compared as text, so a CID column holding "7" matches the int 7.
