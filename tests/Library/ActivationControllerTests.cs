@@ -120,7 +120,7 @@ namespace TalmeRia.Tests.Library
             controller.SourceSelected(Fake.CodeSource);
             await controller.UseCode("abc");
 
-            Assert.Equal(new[] { "TrackFailed:Code/-/abc/-/-/-", "Handle:-" }, _fake.Calls.GetRange(4, 2));
+            Assert.Equal(new[] { "TrackFailed:code/-/abc/-/-/-", "Handle:-" }, _fake.Calls.GetRange(4, 2));
         }
 
         [Fact]
@@ -131,7 +131,7 @@ namespace TalmeRia.Tests.Library
             controller.SourceSelected(Fake.CodeSource);
             await controller.UseCode("abc");
 
-            Assert.Equal(new[] { "TrackFailed:Code/-/abc/-/True/False", "Handle:ban" }, _fake.Calls.GetRange(4, 2));
+            Assert.Equal(new[] { "TrackFailed:code/-/abc/-/True/False", "Handle:ban" }, _fake.Calls.GetRange(4, 2));
         }
     }
 }

@@ -51,7 +51,7 @@ namespace TalmeRia.Tests.Library
             }, view.Calls);
             Assert.Equal(new[]
             {
-                "AttemptingActivation:code//JOB17", "FailedActivation:Code//JOB17", "AttemptingActivation:login/job17user/", "FailedActivation:login/job17user/"
+                "AttemptingActivation:code//JOB17", "FailedActivation:code//JOB17", "AttemptingActivation:login/job17user/", "FailedActivation:login/job17user/"
             }, Analytics.Events.Skip(start).Select(e => $"{e.Name}:{e.Properties["ActivationType"]}/{e.Properties["Username"]}/{e.Properties["Code"]}"));
             Assert.Equal("True", Analytics.Events[start + 1].Properties["IsNotFound"]);
         }
@@ -79,7 +79,7 @@ namespace TalmeRia.Tests.Library
             var activation = new ActivationTracker();
             activation.TrackAttemptingActivation("login", "anna");
             activation.TrackSuccessfulActivation("code", code: "ABC");
-            activation.TrackFailedActivation("Code", code: "ABC", isBan: true, isNotFound: false);
+            activation.TrackFailedActivation("code", code: "ABC", isBan: true, isNotFound: false);
 
             Assert.Equal(new[]
             {
@@ -88,7 +88,7 @@ namespace TalmeRia.Tests.Library
                 "ManufacturerSelected:ManufacturerId=5,ManufacturerName=Maker", "MachineSelected:MachineId=6,ModelName=M-100",
                 "AttemptingActivation:ActivationType=login,Username=anna,Code=",
                 "SuccessfulActivation:ActivationType=code,Username=,Code=ABC",
-                "FailedActivation:ActivationType=Code,Username=,Code=ABC,Message=,IsBan=True,IsNotFound=False"
+                "FailedActivation:ActivationType=code,Username=,Code=ABC,Message=,IsBan=True,IsNotFound=False"
             }, Analytics.Events.Skip(start).Select(e => e.Name + ":" + string.Join(",", e.Properties.Select(p => $"{p.Key}={p.Value}"))));
         }
     }

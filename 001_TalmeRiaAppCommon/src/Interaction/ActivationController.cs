@@ -173,10 +173,10 @@ namespace TalmeRia.App.Common.Interaction
             _activationView.SetActivationLocked(true);
             var response = await _activationServiceCaller.UseCode(code);
 
-            // Failure is tracked with type "Code" in capitals, while the other events use "code".
+            // Failure is tracked with type "code", as the attempt and the success are.
             if (response == null || response.IsBan || response.IsNotFound)
             {
-                _activationTracker.TrackFailedActivation("Code", null, code, null, response?.IsBan, response?.IsNotFound);
+                _activationTracker.TrackFailedActivation("code", null, code, null, response?.IsBan, response?.IsNotFound);
             }
             else
             {
