@@ -622,7 +622,8 @@ namespace SpecDroid
                 bytesToDownload = _downloadBytes;
             }
 
-            // Without a length the progress stays at 0; the dialog is gone once the screen has stopped.
+            // Without a length the progress stays at 0 until the last report; the dialog is gone once
+            // the screen has stopped.
             var percentageProgressValue = bytesToDownload > 0 ? (Int32)(e.BytesReceived * 100 / bytesToDownload) : 0;
 
             if (percentageProgressValue == 100)

@@ -701,10 +701,8 @@ namespace SpecDroid
 					});
 					return;
 				}
-				// Without a length no progress reaches 100%, so the dialog closes here too.
 				RunOnUiThread(() => 
 				{
-					PD.Dismiss ();
 					Toast.MakeText (this, "Download Complete", ToastLength.Short).Show ();
 				});
 
@@ -722,7 +720,7 @@ namespace SpecDroid
 
 			// When the header is missing, the length is read once from the response headers and
 			// cached in _downloadBytes until showMedia resets it to -1; with no length at all the
-			// progress stays at 0.
+			// progress stays at 0 until WebClient's last report, which gives the received size.
 			Int64 bytes_total = e.TotalBytesToReceive;
 			// If the server doesn't send the 'Content-Length' header 'TotalBytesToReceive' wil be -1. 
 			if (bytes_total < 0) 
