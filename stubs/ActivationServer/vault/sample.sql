@@ -1,4 +1,4 @@
--- The sample vault: a subscription database (CID 8) in the schema of 002_SpecDroid/Assets/eng.sql
+-- The sample vault: a subscription database (CID 8) in the schema of SpecDroid/Assets/eng.sql
 -- with a small catalogue. The names in Manufacturer.Manufacturer, Machine_Header.Model and
 -- Machine_File.Filename are DES-encoded with EncryptDecryptQueryString and SCTools' key; the plain
 -- names are in the comments.

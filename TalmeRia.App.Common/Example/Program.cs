@@ -1,6 +1,6 @@
 // Example of the shared library: the caller's part (console views and an app context) around
 // ActivationController and SchemaAppCodeActivator, against the activation server given by its URL.
-// Run: dotnet run --project 001_TalmeRiaAppCommon/Example -- http://127.0.0.1:8080
+// Run: dotnet run --project TalmeRia.App.Common/Example -- http://127.0.0.1:8080
 using System;
 using System.Collections.Generic;
 using System.Linq;
