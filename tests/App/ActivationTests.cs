@@ -10,7 +10,7 @@ using Xunit;
 
 namespace TalmeRia.Tests.App
 {
-    /// <summary>Jobs 4 and 5: activation by code and by login, the install of an accepted activation, ban, no network.</summary>
+    /// <summary>Activation by code and by login, the install of an accepted activation, ban, no network.</summary>
     public class ActivationTests : AppTest
     {
         [Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace TalmeRia.Tests.App
 {
-    /// <summary>Jobs 6 to 9: browse, specs, compare, media download.</summary>
+    /// <summary>Browse, specs, compare, media download.</summary>
     public class CatalogueTests : AppTest
     {
         const string AllSpecs = "  8: ARDEN WORKS AX 210 MEDIA\n  9: 1 - Brochure (en)\n  10: 2 - Front view\n  11:  \n";

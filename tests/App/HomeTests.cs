@@ -6,7 +6,7 @@ using Xunit;
 
 namespace TalmeRia.Tests.App
 {
-    /// <summary>Jobs 1, 2, 3, 14 and 15: start, expiry, link activation, the hub button, the social screens.</summary>
+    /// <summary>Start, expiry, link activation, the hub button, the social screens.</summary>
     public class HomeTests : AppTest
     {
         [Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace TalmeRia.Tests.App
 {
-    /// <summary>Jobs 10 to 13: the library, media, settings and subscriptions.</summary>
+    /// <summary>The library, media, settings and subscriptions.</summary>
     public class MediaSettingsTests : AppTest
     {
         static string Media(string name) => Output + "apps/media/" + name;

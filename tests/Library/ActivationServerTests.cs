@@ -10,13 +10,13 @@ using Xunit;
 
 namespace TalmeRia.Tests.Library
 {
-    /// <summary>Jobs 16 to 19 of the library, against the activation server stand-in where there is a server.</summary>
-    public class JobTests
+    /// <summary>The library's caller, controller, link-code upgrade and trackers, against the activation server stand-in where there is a server.</summary>
+    public class ActivationServerTests
     {
         private static ActivationServiceCaller Caller(Fake log) => new ActivationServiceCaller(log, new WebClient(Fake.ServerUrl.Value));
 
         [Fact]
-        public async Task Job16_caller_lists_sources_and_is_refused_code_and_login()
+        public async Task Caller_lists_sources_and_is_refused_code_and_login()
         {
             var caller = Caller(new Fake());
 
@@ -32,7 +32,7 @@ namespace TalmeRia.Tests.Library
         }
 
         [Fact]
-        public async Task Job17_controller_loads_chooses_and_tracks_refused_code_and_login()
+        public async Task Controller_loads_chooses_and_tracks_refused_code_and_login()
         {
             var view = new Fake();
             var controller = new ActivationController(view, Caller(view), view);
@@ -40,9 +40,9 @@ namespace TalmeRia.Tests.Library
 
             await controller.Load();
             controller.SourceSelected(Fake.CodeSource);
-            await controller.UseCode("JOB17");
+            await controller.UseCode("XYZ789");
             controller.SourceSelected(Fake.LoginSource);
-            await controller.UseLogin("job17user", "pw");
+            await controller.UseLogin("bert", "pw");
 
             Assert.Equal(new[]
             {
@@ -51,13 +51,13 @@ namespace TalmeRia.Tests.Library
             }, view.Calls);
             Assert.Equal(new[]
             {
-                "AttemptingActivation:code//JOB17", "FailedActivation:code//JOB17", "AttemptingActivation:login/job17user/", "FailedActivation:login/job17user/"
+                "AttemptingActivation:code//XYZ789", "FailedActivation:code//XYZ789", "AttemptingActivation:login/bert/", "FailedActivation:login/bert/"
             }, Analytics.Events.Skip(start).Select(e => $"{e.Name}:{e.Properties["ActivationType"]}/{e.Properties["Username"]}/{e.Properties["Code"]}"));
             Assert.Equal("True", Analytics.Events[start + 1].Properties["IsNotFound"]);
         }
 
         [Fact]
-        public async Task Job18_link_code_upgrade_is_refused_by_the_server_as_not_found()
+        public async Task Link_code_upgrade_is_refused_by_the_server_as_not_found()
         {
             var fake = new Fake();
             await new SchemaAppCodeActivator(fake, fake, Caller(fake)).Activate(new SchemaActivationAppCodeParams(AppCode.Parse("old1"), 8));
@@ -66,7 +66,7 @@ namespace TalmeRia.Tests.Library
         }
 
         [Fact]
-        public void Job19_trackers_send_their_events_to_analytics()
+        public void Trackers_send_their_events_to_analytics()
         {
             var start = Analytics.Events.Count;
             var activity = new ActivityTracker();
