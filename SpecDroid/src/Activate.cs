@@ -29,9 +29,9 @@ namespace SpecDroid
     [Activity(ConfigurationChanges =ConfigChanges.Orientation, Theme = "@style/Theme.Home", Label = "Activate")]
     public partial class Activate : Activity
     {
-        private static string _vn = "";
-        private static string _c = "";
-        private static int _cid = 0;
+        private static string _version = "";
+        private static string _corporate = "";
+        private static int _corporateId = 0;
         private static bool _downloading = false;
         private static long _downloadBytes = -1;
         private static readonly IWebClient WebClient = new TalmeRia.App.Common.Net.WebClient(GlobalVars.activation);
@@ -202,9 +202,9 @@ namespace SpecDroid
             });
         }
 
-        private void TbOnFocusChange(object sender1, View.FocusChangeEventArgs focusChangeEventArgs)
+        private void TbOnFocusChange(object sender, View.FocusChangeEventArgs focusChangeEventArgs)
         {
-            if (!(sender1 is View v))
+            if (!(sender is View v))
             {
                 return;
             }
@@ -214,10 +214,10 @@ namespace SpecDroid
             }
             //hide keyboard
             InputMethodManager inputM = (InputMethodManager)GetSystemService(Context.InputMethodService);
-            inputM.HideSoftInputFromWindow(v.WindowToken, 0);
+            inputM.HideSoftInputFromWindow(v.WindowToken, HideSoftInputFlags.None);
         }
 
-        private void LayoutOnTouch(object sender1, View.TouchEventArgs touchEventArgs)
+        private void LayoutOnTouch(object sender, View.TouchEventArgs touchEventArgs)
         {
             if (CurrentFocus != null)
                 CurrentFocus.ClearFocus();
@@ -378,13 +378,13 @@ namespace SpecDroid
 
             if (string.IsNullOrWhiteSpace(username))
             {
-                Toast.MakeText(this, Resource.String.ActivateFieldValidationUsername, ToastLength.Short)!.Show();
+                Toast.MakeText(this, Resource.String.ActivateFieldValidationUsername, ToastLength.Short).Show();
                 return;
             }
 
             if (string.IsNullOrWhiteSpace(password))
             {
-                Toast.MakeText(this, Resource.String.ActivateFieldValidationPassword, ToastLength.Short)!.Show();
+                Toast.MakeText(this, Resource.String.ActivateFieldValidationPassword, ToastLength.Short).Show();
                 return;
             }
 
@@ -404,19 +404,19 @@ namespace SpecDroid
             }
         }
 
-        private async Task ActivateNow(Activate this_this)
+        private async Task ActivateNow(Activate activity)
         {
-            var tbCode = this_this.FindViewById<EditText>(Resource.Id.activate_tb1);
-            var lbUpgrade = this_this.FindViewById<TextView>(Resource.Id.lbUpgrade);
-            var btUpgrade = this_this.FindViewById<Button>(Resource.Id.activate);
+            var tbCode = activity.FindViewById<EditText>(Resource.Id.activate_tb1);
+            var lbUpgrade = activity.FindViewById<TextView>(Resource.Id.lbUpgrade);
+            var btUpgrade = activity.FindViewById<Button>(Resource.Id.activate);
             try
             {
-                this_this.LockInputs();
-                _vn = "";
-                _c = "";
+                activity.LockInputs();
+                _version = "";
+                _corporate = "";
                 var activationResponse = await ActivationServiceCaller.UseCode(tbCode.Text);
 
-                HandleActivationResponse(this_this, activationResponse);
+                HandleActivationResponse(activity, activationResponse);
 
             }
             catch (Exception ex)
@@ -430,11 +430,11 @@ namespace SpecDroid
             }
         }
 
-        private void HandleActivationResponse(Activate this_this, ActivationResponse activationResponse)
+        private void HandleActivationResponse(Activate activity, ActivationResponse activationResponse)
         {
-            _vn = activationResponse.Version;
-            _c = activationResponse.Corporate;
-            _cid = activationResponse.CorporateId;
+            _version = activationResponse.Version;
+            _corporate = activationResponse.Corporate;
+            _corporateId = activationResponse.CorporateId;
 
             if (activationResponse.IsBan)
             {
@@ -445,20 +445,20 @@ namespace SpecDroid
 
             if (activationResponse.IsNotFound)
             {
-                Toast.MakeText(this_this, "Activation Code Not Valid.", ToastLength.Short).Show();
+                Toast.MakeText(activity, "Activation Code Not Valid.", ToastLength.Short).Show();
                 SCTools.UpdateDB(@"Update UserSettings set UA = UA + 1 ");
                 if (SCTools.UserUA() >= 10)
                 {
-                    this_this.Banned();
+                    activity.Banned();
                 }
                 else
                 {
-                    this_this.ReleaseInputs();
+                    activity.ReleaseInputs();
                 }
                 return;
             }
 
-            DownloadVaultFile(this_this, activationResponse);
+            DownloadVaultFile(activity, activationResponse);
 
 
         }
@@ -475,12 +475,12 @@ namespace SpecDroid
                 .SetTitle("Corporate Activation")
                 .SetMessage("Activate now?  (" + formattedUpdateSize + ")")
                 .SetNegativeButton("Cancel", (e, o) => cancelDownload(activity))
-                .SetPositiveButton("OK", (e, o) => DownloadMedia(url, activity, formattedUpdateSize))
+                .SetPositiveButton("OK", (e, o) => DownloadVault(url, activity, formattedUpdateSize))
                 .Show();
         }
 
 
-        public void DownloadMedia(Uri url, Activity activity, string this_size)
+        public void DownloadVault(Uri url, Activity activity, string size)
         {
             _downloading = true;
             _downloadBytes = -1;
@@ -491,15 +491,14 @@ namespace SpecDroid
                 Indeterminate = false
             };
             _downloadProgressDialog.SetTitle("Downloading");
-            _downloadProgressDialog.SetMessage("Corporate Data | " + this_size);
+            _downloadProgressDialog.SetMessage("Corporate Data | " + size);
             _downloadProgressDialog.SetProgressStyle(ProgressDialogStyle.Horizontal);
             _downloadProgressDialog.SetCancelable(false);
             _downloadProgressDialog.Max = 100;
             _downloadProgressDialog.Progress = 0;
             _downloadProgressDialog.Show();
             var lbUpgrade = activity.FindViewById<TextView>(Resource.Id.lbUpgrade);
-            var labelText = @"Activating " + _c + @" Version " + _vn + @" (" + this_size + @") ";
-            lbUpgrade.Text = labelText;
+            lbUpgrade.Text = @"Activating " + _corporate + @" Version " + _version + @" (" + size + @") ";
             var btUpgrade = activity.FindViewById<Button>(Resource.Id.activate);
             var tbCode = activity.FindViewById<EditText>(Resource.Id.activate_tb1);
             btUpgrade.Visibility = ViewStates.Invisible;
@@ -597,8 +596,8 @@ namespace SpecDroid
             //update talmeriamaster with new OEM id
 
             SCTools.UpdateMasterDB("update OEM set Live = 0");
-            SCTools.UpdateMasterDB("delete from OEM where CID in (0, " + _cid + ")");
-            SCTools.UpdateMasterDB("insert into OEM (CID, Name, Live) Values (" + _cid + ", '" + _c?.Replace("'", "''") + "', 1)");
+            SCTools.UpdateMasterDB("delete from OEM where CID in (0, " + _corporateId + ")");
+            SCTools.UpdateMasterDB("insert into OEM (CID, Name, Live) Values (" + _corporateId + ", '" + _corporate?.Replace("'", "''") + "', 1)");
 
             //Clean up
             File.Delete(GlobalVars.db());
@@ -616,7 +615,7 @@ namespace SpecDroid
             {
                 if (_downloadBytes < 0)
                 {
-                    _downloadBytes = Convert.ToInt64(((System.Net.WebClient)sender).ResponseHeaders!["Content-Length"]);
+                    _downloadBytes = Convert.ToInt64(((System.Net.WebClient)sender).ResponseHeaders["Content-Length"]);
                 }
 
                 bytesToDownload = _downloadBytes;
@@ -678,14 +677,14 @@ namespace SpecDroid
             Display display = WindowManager.DefaultDisplay;
             SurfaceOrientation rotation = display.Rotation;
 
-            DisplayMetrics metricsA = new DisplayMetrics();
-            WindowManager.DefaultDisplay.GetMetrics(metricsA);
+            DisplayMetrics metrics = new DisplayMetrics();
+            WindowManager.DefaultDisplay.GetMetrics(metrics);
 
             ScreenOrientation orientation;
             if ((rotation == SurfaceOrientation.Rotation0 || rotation == SurfaceOrientation.Rotation180) &&
-                        metricsA.HeightPixels > metricsA.WidthPixels ||
+                        metrics.HeightPixels > metrics.WidthPixels ||
                 (rotation == SurfaceOrientation.Rotation90 || rotation == SurfaceOrientation.Rotation270) &&
-                        metricsA.WidthPixels > metricsA.HeightPixels)
+                        metrics.WidthPixels > metrics.HeightPixels)
             {
                 switch (rotation)
                 {

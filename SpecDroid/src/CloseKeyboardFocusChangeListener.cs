@@ -24,7 +24,7 @@ namespace SpecDroid
             // window token selects which window's keyboard is hidden.
             if(!hasFocus)
             {
-                ((InputMethodManager)_context.GetSystemService(Context.InputMethodService)).HideSoftInputFromWindow(v.WindowToken, 0);
+                ((InputMethodManager)_context.GetSystemService(Context.InputMethodService)).HideSoftInputFromWindow(v.WindowToken, HideSoftInputFlags.None);
             }
         }
     }
