@@ -69,7 +69,6 @@ namespace SpecDroid
               RGID=CurRGID;
               DISCONTINUED=CurDISCONTINUED;
               dt.Clear();
-              int Discontinued=DISCONTINUED;
               bool hasStage = SCTools.DbHasStageIds();
               using (SqliteConnection connection = new SqliteConnection(GlobalVars.connectionString()))
                         {
@@ -86,7 +85,7 @@ namespace SpecDroid
                         " and (MD.Region_ID = " + SCTools.UserRegion_ID().ToString() + " or MD.Region_ID = 0) ";
                         // Unless discontinued machines are shown, only Status_ID 2 is kept;
                         // Region_ID 0 matches every region.
-                        if (Discontinued==0) {
+                        if (DISCONTINUED==0) {
                           SQL = SQL + " AND MD.Status_ID = 2 ";
                         }
                         } else {
@@ -98,7 +97,7 @@ namespace SpecDroid
                                 " inner join Machine_Detail MD on MD.Machine_ID = Machine_Header.Machine_ID " +
                                 " inner join Machine_Sub_Range on Machine_Sub_Range.Machine_ID = MD.Machine_ID ";
                         SQL = SQL + " Where Machine_Sub_Range.Sub_Range_ID = " + SubR.ToString() + " AND (MD.Region_ID = " + SCTools.UserRegion_ID().ToString() + " or MD.Region_ID = 0) " ;
-                        if (Discontinued==0) {
+                        if (DISCONTINUED==0) {
                           SQL = SQL + " AND MD.Status_ID = 2 ";
                         }
                         }
@@ -192,17 +191,17 @@ namespace SpecDroid
             //get Machine_ID based on the passed Group and Child pos.
             var selectedChild = children_ids[e.GroupPosition][e.ChildPosition];
             System.Console.WriteLine(e.GroupPosition.ToString()+" "+e.ChildPosition.ToString() + " | " + selectedChild);
-            int ID=SCTools.UserMachine_ID();
+            int machineId=SCTools.UserMachine_ID();
             // Choosing a new machine moves the previous competitor into Competitor_ID2; when the
-            // ID matches the user's machine both slots are cleared.
-            if (ID.ToString()!=selectedChild) {
-              int CID=SCTools.UserCompetitor_ID();
-              if (CID==0) {
+            // id matches the user's machine both slots are cleared.
+            if (machineId.ToString()!=selectedChild) {
+              int competitorId=SCTools.UserCompetitor_ID();
+              if (competitorId==0) {
                 SCTools.UpdateDB("update UserSettings set Competitor_ID = '" + selectedChild + "' ");
                 TrackCompetitorSelection(1, selectedChild);
               } else {
                 SCTools.UpdateDB("update UserSettings set Competitor_ID = '" + selectedChild + "' ");
-                SCTools.UpdateDB("update UserSettings set Competitor_ID2 = '" + CID.ToString() + "' ");
+                SCTools.UpdateDB("update UserSettings set Competitor_ID2 = '" + competitorId.ToString() + "' ");
                 TrackCompetitorSelection(2, selectedChild);
               }
             } else {

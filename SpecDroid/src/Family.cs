@@ -27,18 +27,17 @@ namespace SpecDroid
                 StartActivity(expired);
                 Finish();
             }
-            var tmp_region = SCTools.Region(SCTools.UserRegion_ID());
-            Window.SetTitle(tmp_region);
+            Window.SetTitle(SCTools.Region(SCTools.UserRegion_ID()));
             base.OnCreate(bundle);
             SetContentView(Resource.Layout.tabOne);
 
             string SQL = "Select Literal_ID, Family_ID from Family ";
-            string SQLv = SCTools.UserLanguage_ID();
+            string languageId = SCTools.UserLanguage_ID();
             System.Data.DataTable dt = SCTools.ExecuteSqlIntoDataTable(SQL);
             dt.Columns.Add("Family");
             foreach (DataRow r in dt.Rows)
             {
-                r["Family"] = SCTools.GetText(Convert.ToInt32(r["Literal_ID"]), SQLv);
+                r["Family"] = SCTools.GetText(Convert.ToInt32(r["Literal_ID"]), languageId);
             }
             DataView dv = dt.DefaultView;
             dv.Sort = "Family ASC";
@@ -63,9 +62,9 @@ namespace SpecDroid
             };
             if (MainScreen.CID == 8)
             {
-                Button export_all_button = FindViewById<Button>(Resource.Id.buttonExport);
-                export_all_button.Visibility = ViewStates.Visible;
-                export_all_button.Click += delegate
+                Button hubButton = FindViewById<Button>(Resource.Id.buttonExport);
+                hubButton.Visibility = ViewStates.Visible;
+                hubButton.Click += delegate
                 {
                     try
                     {
@@ -80,8 +79,8 @@ namespace SpecDroid
             }
             else
             {
-                Button export_all_button = FindViewById<Button>(Resource.Id.buttonExport);
-                export_all_button.Visibility = ViewStates.Invisible;
+                Button hubButton = FindViewById<Button>(Resource.Id.buttonExport);
+                hubButton.Visibility = ViewStates.Invisible;
             }
         }
     }

@@ -13,8 +13,8 @@ namespace SpecDroid
     [Activity(Label = "Manufacturer", Theme = "@style/Theme.Main")]
     public class Manufacturer : Activity
     {
-        public static List<string> tableItems2 = new List<string>();
-        public static List<string> tableValues2 = new List<string>();
+        public static List<string> cachedItems = new List<string>();
+        public static List<string> cachedValues = new List<string>();
         public static int SRID = 0;
         public static string Filter = "";
         public static int NewSRID;
@@ -32,14 +32,14 @@ namespace SpecDroid
                 StartActivity(expired);
                 Finish();
             }
-            var tmp_range = SCTools.Range(SCTools.UserRange_ID());
+            var title = SCTools.Range(SCTools.UserRange_ID());
             var sub_range_id = SCTools.UserSubRange_ID();
             if (sub_range_id != 0)
             {
-                tmp_range = tmp_range + " | " + SCTools.Sub_Range(sub_range_id);
+                title = title + " | " + SCTools.Sub_Range(sub_range_id);
             }
-            tmp_range = SCTools.Region(SCTools.UserRegion_ID()) + " | " + SCTools.Family(SCTools.UserFamily_ID()) + " | " + tmp_range;
-            Window.SetTitle(tmp_range);
+            title = SCTools.Region(SCTools.UserRegion_ID()) + " | " + SCTools.Family(SCTools.UserFamily_ID()) + " | " + title;
+            Window.SetTitle(title);
             base.OnCreate(bundle);
             SetContentView(Resource.Layout.tabSix);
 
@@ -50,7 +50,7 @@ namespace SpecDroid
             {
                 Manufacturer.SRID = new_SRID;
                 Manufacturer.Filter = filter;
-                int iUserDisco = SCTools.UserDiscontinued();
+                int discontinued = SCTools.UserDiscontinued();
                 if (sub_range_id == 0)
                 {
                     SQL = "Select DISTINCT Manufacturer.Manufacturer, Manufacturer.Manufacturer_ID from Manufacturer " +
@@ -68,7 +68,7 @@ namespace SpecDroid
                       " Where Machine_Sub_Range.Sub_Range_ID = " + sub_range_id.ToString() +
                       " AND (MD.Region_ID = " + SCTools.UserRegion_ID().ToString() + " or MD.Region_ID = 0) ";
                 }
-                if (iUserDisco == 0)
+                if (discontinued == 0)
                 {
                     SQL = SQL + " AND MD.Status_ID = 2 ";
                 }
@@ -85,13 +85,13 @@ namespace SpecDroid
                     tableItems.Add(r["Manufacturer"].ToString());
                     tableValues.Add(r[1].ToString());
                 }
-                tableItems2 = tableItems;
-                tableValues2 = tableValues;
+                cachedItems = tableItems;
+                cachedValues = tableValues;
             }
             else
             {
-                tableItems = tableItems2;
-                tableValues = tableValues2;
+                tableItems = cachedItems;
+                tableValues = cachedValues;
             }
 
             ListView listView = FindViewById<ListView>(Resource.Id.listView1);
@@ -109,9 +109,9 @@ namespace SpecDroid
             };
             if (MainScreen.CID == 8)
             {
-                Button export_all_button = FindViewById<Button>(Resource.Id.buttonExport);
-                export_all_button.Visibility = ViewStates.Visible;
-                export_all_button.Click += delegate
+                Button hubButton = FindViewById<Button>(Resource.Id.buttonExport);
+                hubButton.Visibility = ViewStates.Visible;
+                hubButton.Click += delegate
                 {
                     try
                     {
@@ -126,8 +126,8 @@ namespace SpecDroid
             }
             else
             {
-                Button export_all_button = FindViewById<Button>(Resource.Id.buttonExport);
-                export_all_button.Visibility = ViewStates.Invisible;
+                Button hubButton = FindViewById<Button>(Resource.Id.buttonExport);
+                hubButton.Visibility = ViewStates.Invisible;
             }
         }
     }

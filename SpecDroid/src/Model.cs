@@ -33,37 +33,37 @@ namespace SpecDroid
             {
                 sub_range_name = SCTools.Sub_Range(sub_range_id);
             }
-            var tmp_range = SCTools.Region(SCTools.UserRegion_ID()) + " | " + SCTools.Family(SCTools.UserFamily_ID()) + " | " + SCTools.Range(SCTools.UserRange_ID());
+            var title = SCTools.Region(SCTools.UserRegion_ID()) + " | " + SCTools.Family(SCTools.UserFamily_ID()) + " | " + SCTools.Range(SCTools.UserRange_ID());
             if (sub_range_name != "")
             {
-                tmp_range = tmp_range + " | " + sub_range_name;
+                title = title + " | " + sub_range_name;
             }
-            tmp_range = tmp_range + " | " + manufacturer_name;
-            Window.SetTitle(tmp_range);
+            title = title + " | " + manufacturer_name;
+            Window.SetTitle(title);
             base.OnCreate(bundle);
             SetContentView(Resource.Layout.tabSeven);
 
-            int iUserDisco = SCTools.UserDiscontinued();
-            bool bIsNewDB = SCTools.DbHasStageIds();
+            int discontinued = SCTools.UserDiscontinued();
+            bool hasStage = SCTools.DbHasStageIds();
             string SQL = "";
-            string stages_replace = bIsNewDB ? ", Machine_Header.Stage_ID" : "";
+            string stageColumn = hasStage ? ", Machine_Header.Stage_ID" : "";
             if (sub_range_id == 0)
             {
-                SQL = "Select Machine_Header.Model, Machine_Header.Machine_ID, MD.Status_ID, Machine_Header.Tier_ID " + stages_replace + " from Machine_Header  " +
+                SQL = "Select Machine_Header.Model, Machine_Header.Machine_ID, MD.Status_ID, Machine_Header.Tier_ID " + stageColumn + " from Machine_Header  " +
                   " inner join Machine_Detail MD on MD.Machine_ID = Machine_Header.Machine_ID " +
                   " Where Machine_Header.Range_ID = " + SCTools.UserRange_ID().ToString() +
                   " and (MD.Region_ID = " + SCTools.UserRegion_ID().ToString() + " or MD.Region_ID = 0) ";
             }
             else
             {
-                SQL = "Select DISTINCT Machine_Header.Model, Machine_Header.Machine_ID, MD.Status_ID, Machine_Header.Tier_ID " + stages_replace + " from Machine_Header  " +
+                SQL = "Select DISTINCT Machine_Header.Model, Machine_Header.Machine_ID, MD.Status_ID, Machine_Header.Tier_ID " + stageColumn + " from Machine_Header  " +
                   " inner join Machine_Detail MD on MD.Machine_ID = Machine_Header.Machine_ID " +
                   " inner join Machine_Sub_Range on Machine_Sub_Range.Machine_ID = MD.Machine_ID " +
                   " Where Machine_Sub_Range.Sub_Range_ID = " + sub_range_id.ToString() +
                   " AND (MD.Region_ID = " + SCTools.UserRegion_ID().ToString() + " or MD.Region_ID = 0) ";
             }
             SQL = SQL + " and Machine_Header.Manufacturer_ID = " + SCTools.UserManufacturer_ID().ToString();
-            if (iUserDisco == 0)
+            if (discontinued == 0)
             {
                 SQL = SQL + " AND MD.Status_ID = 2 ";
             }
@@ -72,30 +72,30 @@ namespace SpecDroid
             dt.Columns.Add("SORT");
             foreach (DataRow r in dt.Rows)
             {
-                var TmpModel = SCTools.Decrypt(r["Model"].ToString());
-                r["Model"] = TmpModel.Trim().Replace("TIER 2", "").Replace("TIER 3", "").Replace("INTERIM TIER 4", "").Replace("TIER 4", "");
-                r["SORT"] = TmpModel.Replace(" ", "");
+                var model = SCTools.Decrypt(r["Model"].ToString());
+                r["Model"] = model.Trim().Replace("TIER 2", "").Replace("TIER 3", "").Replace("INTERIM TIER 4", "").Replace("TIER 4", "");
+                r["SORT"] = model.Replace(" ", "");
             }
             DataView dv = dt.DefaultView;
             dv.Sort = "Sort ASC";
             dt = dv.ToTable();
-            var tempList = new List<ModelTableItem>();
+            var models = new List<ModelTableItem>();
             foreach (DataRow r in dt.Rows)
             {
-                var TmpStatus = Convert.ToInt32(r["Status_ID"]);
-                var TmpModel = r["Model"].ToString();
-                if (TmpStatus == 3)
+                var status = Convert.ToInt32(r["Status_ID"]);
+                var model = r["Model"].ToString();
+                if (status == 3)
                 {
-                    TmpModel = TmpModel + "***";
+                    model = model + "***";
                 }
-                int stageId = bIsNewDB ? Convert.ToInt32(r["Stage_ID"]) : 0;
-                tableItems.Add(TmpModel);
-                tempList.Add(new ModelTableItem { Model = TmpModel, Tier = Convert.ToInt32(r["Tier_ID"]), Stage = stageId });
+                int stageId = hasStage ? Convert.ToInt32(r["Stage_ID"]) : 0;
+                tableItems.Add(model);
+                models.Add(new ModelTableItem { Model = model, Tier = Convert.ToInt32(r["Tier_ID"]), Stage = stageId });
                 tableValues.Add(r["Machine_ID"].ToString());
             }
 
             ListView listView = FindViewById<ListView>(Resource.Id.listView1);
-            listView.Adapter = new ModelTiersAdapter(this, tempList);
+            listView.Adapter = new ModelTiersAdapter(this, models);
             listView.FastScrollEnabled = true;
             listView.ItemClick += delegate (object sender, AdapterView.ItemClickEventArgs e) {
                 int position = e.Position;
@@ -113,9 +113,9 @@ namespace SpecDroid
             };
             if (MainScreen.CID == 8)
             {
-                Button export_all_button = FindViewById<Button>(Resource.Id.buttonExport);
-                export_all_button.Visibility = ViewStates.Visible;
-                export_all_button.Click += delegate
+                Button hubButton = FindViewById<Button>(Resource.Id.buttonExport);
+                hubButton.Visibility = ViewStates.Visible;
+                hubButton.Click += delegate
                 {
                     try
                     {
@@ -130,8 +130,8 @@ namespace SpecDroid
             }
             else
             {
-                Button export_all_button = FindViewById<Button>(Resource.Id.buttonExport);
-                export_all_button.Visibility = ViewStates.Invisible;
+                Button hubButton = FindViewById<Button>(Resource.Id.buttonExport);
+                hubButton.Visibility = ViewStates.Invisible;
             }
         }
     }

@@ -26,19 +26,18 @@ namespace SpecDroid
                 StartActivity(expired);
                 Finish();
             }
-            var tmp_region = SCTools.Family(SCTools.UserFamily_ID());
-            Window.SetTitle(tmp_region);
+            Window.SetTitle(SCTools.Family(SCTools.UserFamily_ID()));
             base.OnCreate(bundle);
             SetContentView(Resource.Layout.tabThree);
 
             string SQL = "Select Literal_ID, Range_ID from Range Where Range.Family_ID = " + SCTools.UserFamily_ID().ToString();
-            string SQLv = SCTools.UserLanguage_ID();
+            string languageId = SCTools.UserLanguage_ID();
             System.Data.DataTable dt = SCTools.ExecuteSqlIntoDataTable(SQL);
 
             dt.Columns.Add("Range");
             foreach (DataRow r in dt.Rows)
             {
-                r["Range"] = SCTools.GetText(Convert.ToInt32(r["Literal_ID"]), SQLv);
+                r["Range"] = SCTools.GetText(Convert.ToInt32(r["Literal_ID"]), languageId);
             }
             DataView dv = dt.DefaultView;
             dv.Sort = "Range ASC";
@@ -60,7 +59,7 @@ namespace SpecDroid
                 SQL = "update UserSettings set Range_ID = '" + selectedValue.ToString() + "' ";
                 SCTools.UpdateDB(SQL);
                 _activityTracker.RangeSelected(selectedValue, selected);
-                if (SCTools.HasSubRange(Convert.ToInt32(selectedValue)))
+                if (SCTools.HasSubRange(selectedValue))
                 {
                     StartActivity(typeof(Sub_Range));
                 }
@@ -71,9 +70,9 @@ namespace SpecDroid
             };
             if (MainScreen.CID == 8)
             {
-                Button export_all_button = FindViewById<Button>(Resource.Id.buttonExport);
-                export_all_button.Visibility = ViewStates.Visible;
-                export_all_button.Click += delegate
+                Button hubButton = FindViewById<Button>(Resource.Id.buttonExport);
+                hubButton.Visibility = ViewStates.Visible;
+                hubButton.Click += delegate
                 {
                     try
                     {
@@ -88,8 +87,8 @@ namespace SpecDroid
             }
             else
             {
-                Button export_all_button = FindViewById<Button>(Resource.Id.buttonExport);
-                export_all_button.Visibility = ViewStates.Invisible;
+                Button hubButton = FindViewById<Button>(Resource.Id.buttonExport);
+                hubButton.Visibility = ViewStates.Invisible;
             }
         }
     }

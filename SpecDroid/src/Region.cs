@@ -32,10 +32,10 @@ namespace SpecDroid
             string SQL = "Select Literal_ID, Region_ID from Region where Region_ID <> 0";
             System.Data.DataTable dt = SCTools.ExecuteSqlIntoDataTable(SQL);
             dt.Columns.Add("Region");
-            string SQLv = SCTools.UserLanguage_ID();
+            string languageId = SCTools.UserLanguage_ID();
             foreach (DataRow r in dt.Rows)
             {
-                r["Region"] = SCTools.GetText(Convert.ToInt32(r["Literal_ID"]), SQLv);
+                r["Region"] = SCTools.GetText(Convert.ToInt32(r["Literal_ID"]), languageId);
             }
             DataView dv = dt.DefaultView;
             dv.Sort = "Region ASC";

@@ -22,13 +22,13 @@ namespace SpecDroid
             base.Title = SCTools.Range(SCTools.UserRange_ID());
             Window.SetTitle(Title);
             string SQL = "Select Literal_ID, Sub_Range_ID, Sort_ID from Sub_Range Where Range_ID = " + SCTools.UserRange_ID().ToString() + " order by Sort_ID ";
-            string SQLv = SCTools.UserLanguage_ID();
+            string languageId = SCTools.UserLanguage_ID();
             System.Data.DataTable dt = SCTools.ExecuteSqlIntoDataTable(SQL);
 
             dt.Columns.Add("Sub_Range");
             foreach (DataRow r in dt.Rows)
             {
-                r["Sub_Range"] = SCTools.GetText(Convert.ToInt32(r["Literal_ID"]), SQLv);
+                r["Sub_Range"] = SCTools.GetText(Convert.ToInt32(r["Literal_ID"]), languageId);
             }
             foreach (DataRow r in dt.Rows)
             {
