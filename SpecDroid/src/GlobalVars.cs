@@ -28,33 +28,23 @@ namespace SpecDroid
         }
         public static int firstSectionHeight(int this_res)
         {
-            int retVal = 50;
-            retVal = SCTools.ScreenPixels(this_res, retVal);
-            return retVal;
+            return SCTools.ScreenPixels(this_res, 50);
         }
         public static int sectionHeight(int this_res)
         {
-            int retVal = 70;
-            retVal = SCTools.ScreenPixels(this_res, retVal);
-            return retVal;
+            return SCTools.ScreenPixels(this_res, 70);
         }
         public static int headerHeight(int this_res)
         {
-            int retVal = 55;
-            retVal = SCTools.ScreenPixels(this_res, retVal);
-            return retVal;
+            return SCTools.ScreenPixels(this_res, 55);
         }
         public static int subHeaderHeight(int this_res)
         {
-            int retVal = 55;
-            retVal = SCTools.ScreenPixels(this_res, retVal);
-            return retVal;
+            return SCTools.ScreenPixels(this_res, 55);
         }
         public static int dataHeight(int this_res)
         {
-            int retVal = 67;
-            retVal = SCTools.ScreenPixels(this_res, retVal);
-            return retVal;
+            return SCTools.ScreenPixels(this_res, 67);
         }
     }
 }
