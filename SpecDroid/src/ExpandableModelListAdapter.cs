@@ -46,11 +46,11 @@ namespace SpecDroid
             var stageView = convertView.FindViewById<StageIconView>(Resource.Id.manufacturerRowStage);
             // Tier and stage are set on every call, so a recycled row never keeps badges from an
             // earlier model.
-            var vehicle = children[groupPosition][childPosition];
+            var item = children[groupPosition][childPosition];
 
-            tierView.TierId = vehicle.Tier;
-            stageView.StageId = vehicle.Stage;
-            modelView.Text = vehicle.Model;
+            tierView.TierId = item.Tier;
+            stageView.StageId = item.Stage;
+            modelView.Text = item.Model;
             return convertView;
         }
 

@@ -18,9 +18,9 @@ namespace SpecDroid
 
             // Rotation 0 and 180 count as portrait. The theme is chosen before SetContentView so
             // the layout is inflated with it.
-            var disp = this.WindowManager.DefaultDisplay.Rotation;
+            var rotation = this.WindowManager.DefaultDisplay.Rotation;
             bool portrait = false;
-            if (disp == SurfaceOrientation.Rotation0 || disp == SurfaceOrientation.Rotation180) portrait = true;
+            if (rotation == SurfaceOrientation.Rotation0 || rotation == SurfaceOrientation.Rotation180) portrait = true;
             if (portrait) this.SetTheme(Resource.Style.Theme_Expired);
             else this.SetTheme(Resource.Style.Theme_Expired_Landscape);
 

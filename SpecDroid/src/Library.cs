@@ -23,7 +23,7 @@ namespace SpecDroid
             // before the activity closes.
             if (SCTools.CHKEXP()) {
                 Console.WriteLine("EXPIRED!!!");
-                Intent intent = (new Intent(this,typeof(Expired)));
+                Intent intent = new Intent(this,typeof(Expired));
                 intent.AddFlags(ActivityFlags.ClearTop);
                 intent.SetFlags(ActivityFlags.NewTask);
                 StartActivity(intent);
@@ -31,8 +31,7 @@ namespace SpecDroid
             }
             base.OnCreate(bundle);
             SetContentView(Resource.Layout.library);
-            string bt = "Media Library";
-            Window.SetTitle(bt);
+            Window.SetTitle("Media Library");
             setupListView();
 
             ListView listView = FindViewById<ListView> (Resource.Id.listView1);
@@ -126,13 +125,13 @@ namespace SpecDroid
             // empty.
             var cmdString = "Select Filename, Bytes, Machine_ID, Description from Saved_Media left outer join Machine_File_Description on Saved_Media.Description_ID = Machine_File_Description.ID ";
             System.Data.DataTable dt = SCTools.ExecuteSqlIntoDataTable(cmdString);
-            TextView e01 = FindViewById<TextView>(Resource.Id.textView1);
+            TextView emptyMessage = FindViewById<TextView>(Resource.Id.textView1);
             if (dt.Rows.Count == 0) {
-                e01.Text = "Your media library is now empty.";
-                e01.RefreshDrawableState();
+                emptyMessage.Text = "Your media library is now empty.";
+                emptyMessage.RefreshDrawableState();
             }else{
-              e01.Text = "";
-              e01.RefreshDrawableState();
+              emptyMessage.Text = "";
+              emptyMessage.RefreshDrawableState();
               // Display columns are added to the DataTable so the rows can be sorted by
               // manufacturer and model before listing.
               dt.Columns.Add("Manufacturer");

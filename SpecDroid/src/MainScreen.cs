@@ -253,10 +253,10 @@ namespace SpecDroid
 			if (regionIds.Count() == 1)
 			{
 				UserSettingsRepo.SetRegion(regionIds.Single());
-				var familyIds2 = SCTools.GetFamilyIds();
-				if (familyIds2.Count() == 1)
+				var familyIds = SCTools.GetFamilyIds();
+				if (familyIds.Count() == 1)
 				{
-					UserSettingsRepo.SetFamily(familyIds2.Single());
+					UserSettingsRepo.SetFamily(familyIds.Single());
 					StartActivity(typeof(Range));
 				}
 				else
@@ -469,18 +469,18 @@ namespace SpecDroid
 			Android.Content.PM.ScreenOrientation orientation;
 
 			var screenOrientation = WindowManager.DefaultDisplay.Rotation;
-			var canvas = new Android.Util.DisplayMetrics();
-			WindowManager.DefaultDisplay.GetMetrics(canvas);
+			var metrics = new Android.Util.DisplayMetrics();
+			WindowManager.DefaultDisplay.GetMetrics(metrics);
 			// The Surface rotation only tells how far the display turned from its natural
 			// position. Comparing height with width shows whether that natural position is
 			// portrait, as on phones, or landscape, as on many tablets. On a tablet, Rotation0 is
 			// reported as Landscape.
 			if (((screenOrientation == Android.Views.SurfaceOrientation.Rotation0
 						|| screenOrientation == Android.Views.SurfaceOrientation.Rotation180)
-					&& canvas.HeightPixels > canvas.WidthPixels) ||
+					&& metrics.HeightPixels > metrics.WidthPixels) ||
 					((screenOrientation == Android.Views.SurfaceOrientation.Rotation90
 					  || screenOrientation == Android.Views.SurfaceOrientation.Rotation270)
-					 && canvas.WidthPixels > canvas.HeightPixels))
+					 && metrics.WidthPixels > metrics.HeightPixels))
 			{
 				switch (screenOrientation)
 				{

@@ -17,18 +17,18 @@ namespace SpecDroid
             var SQL = "Update UserSettings set ShowNow = 0";
             SCTools.UpdateDB(SQL);
             SetContentView(Resource.Layout.media);
-            var machinemodel="Library";
+            var title="Library";
             var Filename = SCTools.UserFilename();
             // An empty Machine_ID means the file belongs to no machine, and its file name becomes
             // the title.
-            string MM = SCTools.Machine_ID_From_Filename(Filename);
+            string machineId = SCTools.Machine_ID_From_Filename(Filename);
 
-            if (MM!="") {
-              machinemodel = SCTools.MachineModel(Convert.ToInt32(MM))+ " " + SCTools.Description_From_Filename(Filename);
+            if (machineId!="") {
+              title = SCTools.MachineModel(Convert.ToInt32(machineId))+ " " + SCTools.Description_From_Filename(Filename);
             } else {
-              machinemodel = Filename;
+              title = Filename;
             }
-            Window.SetTitle(machinemodel);
+            Window.SetTitle(title);
             String pdfFilePath = GlobalVars.pdfDirectory + "/" + Filename;
             // A WebView renders no PDF, so a PDF goes to the device's viewer, as the Library hands
             // it over, and this screen closes.

@@ -42,9 +42,9 @@ namespace SpecDroid
           // text explains why.
           if (SCTools.UserDiscontinuedAllowed())
           {
-            int dis = SCTools.UserDiscontinued();
+            int discontinued = SCTools.UserDiscontinued();
             TDis.Text = 	"Discontinued Machines";
-            if (dis==1) {
+            if (discontinued==1) {
                 tbDiscontinued.Checked = true;
             }else{
                 tbDiscontinued.Checked = false;
@@ -65,11 +65,11 @@ namespace SpecDroid
             tbDiscontinued.Visibility = ViewStates.Invisible;
             TDis.Text = 	"Discontinued Machines- Not Available In This Subscription";
           }
-          TextView TDis1 = FindViewById<TextView>(Resource.Id.units);
+          TextView TUnits = FindViewById<TextView>(Resource.Id.units);
           ToggleButton tbUnits = FindViewById<ToggleButton>(Resource.Id.toggleUnits);
           // Imperial is 1 for US units and 0 for metric.
           int units = SCTools.UserImperial();
-          TDis1.Text = "Imperial (US) Units of Measure";
+          TUnits.Text = "Imperial (US) Units of Measure";
           if (units==1) {
             tbUnits.Checked = true;
           }else{
@@ -92,27 +92,27 @@ namespace SpecDroid
           // are hidden.
           if (CID != 0) {
           System.Data.DataTable dt = SCTools.ExecuteSqlIntoDataTable("Select Language, Language_ID from Language ");
-          int row = 0;
-          foreach (System.Data.DataRow row1 in dt.Rows)
+          int rowIndex = 0;
+          foreach (System.Data.DataRow row in dt.Rows)
             {
               // Finds the row of the current language so it can be shown as checked; when none
               // matches, the last stored selectedRow is used.
-              if (row1["Language_ID"].ToString() == LID)
+              if (row["Language_ID"].ToString() == LID)
                 {
-                  selectedRow = row;
+                  selectedRow = rowIndex;
                 }
-                tableItems.Add(row1["Language"].ToString());
-                tableValues.Add(row1["Language_ID"].ToString());
-                  row++;
+                tableItems.Add(row["Language"].ToString());
+                tableValues.Add(row["Language_ID"].ToString());
+                  rowIndex++;
              }
           ArrayAdapter adapter = new ArrayAdapter<string>(this,Android.Resource.Layout.SimpleListItemChecked,tableItems);
               listViewLang.Adapter = adapter;
               listViewLang.ItemClick += (object sender, AdapterView.ItemClickEventArgs e) =>
               {
                 var position = e.Position;
-                var val1 = tableValues[position];
+                var languageId = tableValues[position];
                 // Quotes are doubled so the language id stays a valid SQL string literal.
-                SQL = "update UserSettings set Language_ID = '" + val1.ToString().Replace("'", "''") + "'";
+                SQL = "update UserSettings set Language_ID = '" + languageId.Replace("'", "''") + "'";
                 SCTools.UpdateDB(SQL);
               };
               listViewLang.ChoiceMode = ChoiceMode.Single;

@@ -74,20 +74,20 @@ namespace SpecDroid
 				return;
 			}
 
-			string or = current_orientation();
-			if (or == "Landscape")
+			string orientation = current_orientation();
+			if (orientation == "Landscape")
 			{
 				LS_Left = true;
 			}
-			else if (or == "ReverseLandscape")
+			else if (orientation == "ReverseLandscape")
 			{
 				LS_Right = true;
 			}
-			else if (or == "Portrait")
+			else if (orientation == "Portrait")
 			{
 				Portrait = true;
 			}
-			else if (or == "ReversePortrait")
+			else if (orientation == "ReversePortrait")
 			{
 				Portrait = true;
 			}
@@ -109,8 +109,7 @@ namespace SpecDroid
 			var btnComp = FindViewById<Button>(Resource.Id.specCompSwitch);
 			btnComp.Visibility = ViewStates.Invisible;
 
-			string s = SCTools.Range(SCTools.UserRange_ID());
-			Window.SetTitle(s);
+			Window.SetTitle(SCTools.Range(SCTools.UserRange_ID()));
 			// fetchData runs database queries off the UI thread; dataLoaded touches views, so it
 			// must be posted back with RunOnUiThread. A restart while loading waits for the load
 			// before it, since both fill the same static table and list.
@@ -234,39 +233,39 @@ namespace SpecDroid
 				{
 					if ((dr["DataType"].ToString() == "N") || (dr["DataType"].ToString() == "A"))
 					{
-						string s = SCTools.AttributeData(Convert.ToInt32(dr["Attribute_ID"]),MID,RGID, dr["DataType"].ToString(), uomMode);
-						string s2 = "";
-						string s3 = "";
+						string data = SCTools.AttributeData(Convert.ToInt32(dr["Attribute_ID"]),MID,RGID, dr["DataType"].ToString(), uomMode);
+						string comp = "";
+						string comp2 = "";
 						if (CPID != 0) {
-							s2 = SCTools.AttributeData(Convert.ToInt32(dr["Attribute_ID"]),CPID,RGID, dr["DataType"].ToString(), uomMode);
+							comp = SCTools.AttributeData(Convert.ToInt32(dr["Attribute_ID"]),CPID,RGID, dr["DataType"].ToString(), uomMode);
 						}
 						if (CPID2 != 0) {
-							s3 = SCTools.AttributeData(Convert.ToInt32(dr["Attribute_ID"]),CPID2,RGID, dr["DataType"].ToString(), uomMode);
+							comp2 = SCTools.AttributeData(Convert.ToInt32(dr["Attribute_ID"]),CPID2,RGID, dr["DataType"].ToString(), uomMode);
 						}
 						// A numeric or text attribute is kept only if the main machine or the
 						// first competitor has a value; the second competitor alone does not keep
 						// it. Missing values show as "---".
-						if ((s.Trim() != "") || ( s2.Trim() != "" ))
+						if ((data.Trim() != "") || ( comp.Trim() != "" ))
 						{
-							if (s.Trim() != "") 
+							if (data.Trim() != "") 
 							{
-								dr["Data"] = s;
+								dr["Data"] = data;
 							}
 							else
 							{
 								dr["Data"] = "---";
 							}
-							if (s2.Trim() != "") 
+							if (comp.Trim() != "") 
 							{
-								dr["Comp"] = s2;
+								dr["Comp"] = comp;
 							} 
 							else 
 							{
 								dr["Comp"] = "---";
 							}
-							if (s3.Trim() != "") 
+							if (comp2.Trim() != "") 
 							{
-								dr["Comp2"] = s3;
+								dr["Comp2"] = comp2;
 							} 
 							else 
 							{
@@ -307,20 +306,20 @@ namespace SpecDroid
 				}
 				SQL += " Order by Content_Type, Description ";
 
-				DataTable dt2 = SCTools.ExecuteSqlIntoDataTable(SQL);
-				if (dt2.Rows.Count > 0) 
+				DataTable files = SCTools.ExecuteSqlIntoDataTable(SQL);
+				if (files.Rows.Count > 0) 
 				{
 					// A section row of type "S" heads each machine's media list, and it is added
 					// only when that machine has files.
-					DataRow mtr = dt.NewRow();
-					mtr["DataType"] = "S";
-					mtr["Label"] = Machine1.Manufacturer + " " + Machine1.Model + " Media";
-					dt.Rows.Add(mtr);
+					DataRow mediaSection = dt.NewRow();
+					mediaSection["DataType"] = "S";
+					mediaSection["Label"] = Machine1.Manufacturer + " " + Machine1.Model + " Media";
+					dt.Rows.Add(mediaSection);
 					dt.AcceptChanges();
 				}
 
 				int i = 0;
-				foreach (DataRow dr in dt2.Rows)
+				foreach (DataRow dr in files.Rows)
 				{
 					// Each file gets a 1-based number prefix, e.g. the third file with an empty
 					// description becomes "3 - " followed by "Photo" or "PDF File" when the
@@ -340,9 +339,9 @@ namespace SpecDroid
 					dr["Description"] = i.ToString() + " - " + dr["Description"].ToString();
 				}
 
-				foreach (DataRow dr in dt2.Rows)
+				foreach (DataRow dr in files.Rows)
 				{
-					DataRow dr2 = dt.NewRow();
+					DataRow mediaRow = dt.NewRow();
 					if (Show_Description)
 					{
 						// The "∑" suffix marks the label as a media row; MakeSections looks for
@@ -358,16 +357,16 @@ namespace SpecDroid
 						{
 							this_description = this_description + " (" + Add_Lang + ")";
 						} 
-						dr2["Label"] = this_description;
+						mediaRow["Label"] = this_description;
 					}
 					else
 					{
-						dr2["Label"] = "Download";
+						mediaRow["Label"] = "Download";
 					}
 					// Media rows carry the decrypted file name in Data and have no DataType, so
 					// MakeSections handles them in its final branch.
-					dr2["Data"] = SCTools.Decrypt(dr["Filename"].ToString());
-					dt.Rows.Add(dr2);
+					mediaRow["Data"] = SCTools.Decrypt(dr["Filename"].ToString());
+					dt.Rows.Add(mediaRow);
 					dt.AcceptChanges();
 				}
 
@@ -384,19 +383,19 @@ namespace SpecDroid
 						SQL = "Select * from Machine_File where Machine_ID = " + CPID.ToString() + " AND Region_ID in (" + RGID.ToString() + ", 0) ";
 					}
 					SQL += " Order by Content_Type, Description ";
-					dt2 = SCTools.ExecuteSqlIntoDataTable(SQL);
+					files = SCTools.ExecuteSqlIntoDataTable(SQL);
 
-					if (dt2.Rows.Count > 0) 
+					if (files.Rows.Count > 0) 
 					{
-						DataRow mtr = dt.NewRow();
-						mtr["DataType"] = "S";
-						mtr["Label"] = Machine2.Manufacturer + " " + Machine2.Model + " Media";
-						dt.Rows.Add(mtr);
+						DataRow mediaSection = dt.NewRow();
+						mediaSection["DataType"] = "S";
+						mediaSection["Label"] = Machine2.Manufacturer + " " + Machine2.Model + " Media";
+						dt.Rows.Add(mediaSection);
 						dt.AcceptChanges();
 					}
 
 					i = 0;
-					foreach (DataRow dr in dt2.Rows)
+					foreach (DataRow dr in files.Rows)
 					{
 						i++;
 						if (dr["Description"].ToString() == "")
@@ -413,9 +412,9 @@ namespace SpecDroid
 						dr["Description"] = i.ToString() + " - " + dr["Description"].ToString();
 					}
 
-					foreach (DataRow dr in dt2.Rows)
+					foreach (DataRow dr in files.Rows)
 					{
-						DataRow dr2 = dt.NewRow();
+						DataRow mediaRow = dt.NewRow();
 
 						if (Show_Description)
 						{
@@ -429,14 +428,14 @@ namespace SpecDroid
 							{
 								this_description = this_description + " (" + Add_Lang + ")";
 							} 
-							dr2["Label"] = this_description;
+							mediaRow["Label"] = this_description;
 						}
 						else
 						{
-							dr2["Label"] = "Download";
+							mediaRow["Label"] = "Download";
 						}
-						dr2["Data"] = SCTools.Decrypt(dr["Filename"].ToString());
-						dt.Rows.Add(dr2);
+						mediaRow["Data"] = SCTools.Decrypt(dr["Filename"].ToString());
+						dt.Rows.Add(mediaRow);
 						dt.AcceptChanges();
 					}
 				}
@@ -454,19 +453,19 @@ namespace SpecDroid
 						SQL = "Select * from Machine_File where Machine_ID = " + CPID2.ToString() + " AND Region_ID in (" + RGID.ToString() + ", 0) ";
 					}
 					SQL += " Order by Content_Type, Description ";
-					dt2 = SCTools.ExecuteSqlIntoDataTable(SQL);
+					files = SCTools.ExecuteSqlIntoDataTable(SQL);
 
-					if (dt2.Rows.Count > 0) 
+					if (files.Rows.Count > 0) 
 					{
-						DataRow mtr = dt.NewRow();
-						mtr["DataType"] = "S";
-						mtr["Label"] = Machine3.Manufacturer + " " + Machine3.Model + " Media";
-						dt.Rows.Add(mtr);
+						DataRow mediaSection = dt.NewRow();
+						mediaSection["DataType"] = "S";
+						mediaSection["Label"] = Machine3.Manufacturer + " " + Machine3.Model + " Media";
+						dt.Rows.Add(mediaSection);
 						dt.AcceptChanges();
 					}
 
 					i = 0;
-					foreach (DataRow dr in dt2.Rows)
+					foreach (DataRow dr in files.Rows)
 					{
 						i++;
 						if (dr["Description"].ToString() == "")
@@ -483,9 +482,9 @@ namespace SpecDroid
 						dr["Description"] = i.ToString() + " - " + dr["Description"].ToString();
 					}
 
-					foreach (DataRow dr in dt2.Rows)
+					foreach (DataRow dr in files.Rows)
 					{
-						DataRow dr2 = dt.NewRow();
+						DataRow mediaRow = dt.NewRow();
 
 						if (Show_Description)
 						{
@@ -499,14 +498,14 @@ namespace SpecDroid
 							{
 								this_description = this_description + " (" + Add_Lang + ")";
 							} 
-							dr2["Label"] = this_description;
+							mediaRow["Label"] = this_description;
 						}
 						else
 						{
-							dr2["Label"] = "Download";
+							mediaRow["Label"] = "Download";
 						}
-						dr2["Data"] = SCTools.Decrypt(dr["Filename"].ToString());
-						dt.Rows.Add(dr2);
+						mediaRow["Data"] = SCTools.Decrypt(dr["Filename"].ToString());
+						dt.Rows.Add(mediaRow);
 						dt.AcceptChanges();
 					}
 				}
@@ -523,7 +522,7 @@ namespace SpecDroid
 		public ModelTableItem Model(int Machine_ID)
 		{
 			bool HasStageIds = SCTools.DbHasStageIds();
-			ModelTableItem M = null;
+			ModelTableItem item = null;
 			string extraCols = HasStageIds ? ", Machine_Header.Stage_ID" : "";
 			// Stage_ID is selected only when the database has it, so older databases still read
 			// with Stage 0.
@@ -540,16 +539,16 @@ namespace SpecDroid
 					SqliteDataReader reader = command.ExecuteReader();
 					if (reader.Read()) 
 					{
-						string s = SCTools.Decrypt(reader["Model"].ToString());
+						string model = SCTools.Decrypt(reader["Model"].ToString());
 						// "INTERIM TIER 4" is removed before "TIER 4"; the reverse order would
 						// leave "INTERIM" in the name.
-						s = s.Replace("TIER 2","").Replace("TIER 3","").Replace("INTERIM TIER 4","").Replace("TIER 4","").Trim();
-						string m = SCTools.Decrypt(reader["Manufacturer"].ToString());
+						model = model.Replace("TIER 2","").Replace("TIER 3","").Replace("INTERIM TIER 4","").Replace("TIER 4","").Trim();
+						string manufacturer = SCTools.Decrypt(reader["Manufacturer"].ToString());
 						int stageId = HasStageIds ? Convert.ToInt32(reader["Stage_ID"]) : 0;
-						M = new ModelTableItem()
+						item = new ModelTableItem()
 						{
-							Manufacturer = m,
-							Model = s,
+							Manufacturer = manufacturer,
+							Model = model,
 							Tier = Convert.ToInt32(reader["Tier_ID"]),
 							Stage = stageId,
 						};
@@ -560,7 +559,7 @@ namespace SpecDroid
 				connection.Close();
 				connection.Dispose();
 			}
-			return M;
+			return item;
 		}
 		protected void dataLoaded()
 		{
@@ -685,7 +684,7 @@ namespace SpecDroid
 			last_file = "";
 			string dest = GlobalVars.pdfDirectory + "/" + this_file;
 			var client = new WebClient();
-			client.DownloadProgressChanged += new DownloadProgressChangedEventHandler(DownloadProgressCallback);
+			client.DownloadProgressChanged += DownloadProgressCallback;
 			client.DownloadFileCompleted += (e,o) => 
 			{
 				// A failed download is neither saved nor opened, and its partial file is removed so
@@ -750,7 +749,7 @@ namespace SpecDroid
 			}
 
 			Console.WriteLine("{0}    downloaded {1} of {2} bytes. {3} % complete...", 
-				(string)e.UserState, 
+				e.UserState, 
 				e.BytesReceived, 
 				bytes_total,
 				percentage);

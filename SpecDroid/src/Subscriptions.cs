@@ -44,25 +44,25 @@ namespace SpecDroid
             };
 
             ListView lstSubscriptions = FindViewById<ListView>(Resource.Id.SubscriptionList);
-            var lblSubsription = FindViewById<TextView>(Resource.Id.subscription_heading);
-            lblSubsription.Text = "Set Active Subscription";
+            var lblSubscription = FindViewById<TextView>(Resource.Id.subscription_heading);
+            lblSubscription.Text = "Set Active Subscription";
 
             // Get installed Subscriptions
             DataTable dt = SCTools.dtMaster("Select CID, Name, Live from OEM order by Name ");
             // tableItems and tableValues are filled in step, so one list position indexes both;
-            // iloop tracks that position.
-            int iloop = 0;
+            // rowIndex tracks that position.
+            int rowIndex = 0;
             selectedRow = -1;
             foreach (DataRow row in dt.Rows)
             {
                 // Compared as text, so a CID column holding "7" matches the int 7.
                 if (row["CID"].ToString() == CID.ToString())
                 {
-                    selectedRow = iloop;
+                    selectedRow = rowIndex;
                 }
                 tableItems.Add(row["Name"].ToString());
                 tableValues.Add(row["CID"].ToString());
-                iloop++;
+                rowIndex++;
             }
 
             var adapter = new ArrayAdapter<string>(this, Android.Resource.Layout.SimpleListItemChecked, tableItems);
@@ -74,9 +74,9 @@ namespace SpecDroid
 
 
                 //save choice
-                var oembrand = tableValues[selectedItem].ToString();
+                var cidText = tableValues[selectedItem];
                 // A value that does not parse leaves the OEM table untouched.
-                if (int.TryParse(oembrand, out var oemCid))
+                if (int.TryParse(cidText, out var oemCid))
                 {
                     // Clearing every row first means exactly one row ends with Live = 1; between
                     // the two updates no row is live.

@@ -34,7 +34,7 @@ namespace SpecDroid
         {
           // Density is rounded to a whole number before being passed to the height helpers, so
           // for example 2.625 becomes 3.
-          int DPI = Convert.ToInt32(context.Resources.DisplayMetrics.Density);
+          int dp = Convert.ToInt32(context.Resources.DisplayMetrics.Density);
           float header1=8;
           float header2=7;
           float tablehead=6;
@@ -74,12 +74,12 @@ namespace SpecDroid
             // Sections at positions 0 and 1 get the first-section height, and later sections
             // get the normal section height.
             if( position > 1 ) {
-            Col1.SetHeight(GlobalVars.sectionHeight(DPI));
-            Col2.SetHeight(GlobalVars.sectionHeight(DPI));
+            Col1.SetHeight(GlobalVars.sectionHeight(dp));
+            Col2.SetHeight(GlobalVars.sectionHeight(dp));
               }
             else {
-              Col1.SetHeight(GlobalVars.firstSectionHeight(DPI));
-              Col2.SetHeight(GlobalVars.firstSectionHeight(DPI));
+              Col1.SetHeight(GlobalVars.firstSectionHeight(dp));
+              Col2.SetHeight(GlobalVars.firstSectionHeight(dp));
               }
 
             Col1.SetTextSize(Android.Util.ComplexUnitType.Pt,header1);
@@ -96,8 +96,8 @@ namespace SpecDroid
             Col2.SetBackgroundColor(Android.Graphics.Color.Black);
             Col1.SetTextColor(Android.Graphics.Color.White);
             Col2.SetTextColor(Android.Graphics.Color.White);
-            Col1.SetHeight(GlobalVars.headerHeight(DPI));
-            Col2.SetHeight(GlobalVars.headerHeight(DPI));
+            Col1.SetHeight(GlobalVars.headerHeight(dp));
+            Col2.SetHeight(GlobalVars.headerHeight(dp));
             Col1.SetTextSize(Android.Util.ComplexUnitType.Pt,header2);
             Col2.SetTextSize(Android.Util.ComplexUnitType.Pt,header2);
             Col1.Gravity=GravityFlags.CenterVertical;
@@ -110,8 +110,8 @@ namespace SpecDroid
             Col2.SetBackgroundColor(Android.Graphics.Color.Silver);
             Col1.SetTextColor(Android.Graphics.Color.Black);
             Col2.SetTextColor(Android.Graphics.Color.Black);
-            Col1.SetHeight(GlobalVars.subHeaderHeight(DPI));
-            Col2.SetHeight(GlobalVars.subHeaderHeight(DPI));
+            Col1.SetHeight(GlobalVars.subHeaderHeight(dp));
+            Col2.SetHeight(GlobalVars.subHeaderHeight(dp));
             Col1.SetTextSize(Android.Util.ComplexUnitType.Pt,tablehead);
             Col2.SetTextSize(Android.Util.ComplexUnitType.Pt,tablehead);
             Col1.Gravity=GravityFlags.CenterVertical;
@@ -124,8 +124,8 @@ namespace SpecDroid
             Col2.SetBackgroundColor(Android.Graphics.Color.Rgb(239,239,239));
             Col1.SetTextColor(Android.Graphics.Color.Black);
             Col2.SetTextColor(Android.Graphics.Color.Black);
-            Col1.SetHeight(GlobalVars.dataHeight(DPI));
-            Col2.SetHeight(GlobalVars.dataHeight(DPI));
+            Col1.SetHeight(GlobalVars.dataHeight(dp));
+            Col2.SetHeight(GlobalVars.dataHeight(dp));
             Col1.SetTextSize(Android.Util.ComplexUnitType.Pt,tabledata);
             Col2.SetTextSize(Android.Util.ComplexUnitType.Pt,tabledata);
             Col1.Gravity=GravityFlags.CenterVertical;

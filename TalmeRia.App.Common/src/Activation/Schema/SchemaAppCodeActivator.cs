@@ -74,8 +74,8 @@ namespace TalmeRia.App.Common.Activation.Schema
                 return null;
             }
 
-            // Reference comparison, unless AppCode overloads the operators; a code matching
-            // neither the old nor the new one counts as not found.
+            // AppCode's operators compare codes without regard to case; a code matching neither
+            // the old nor the new one counts as not found.
             if (appCodes.New != appCode && appCodes.Old != appCode)
             {
                 HandleAppCodeNotFound();
