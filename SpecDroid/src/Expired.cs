@@ -34,8 +34,8 @@ namespace SpecDroid
 
             // The wipe runs off the UI thread so the screen appears at once; it runs on every
             // create, including after a rotation.
-            System.Threading.ThreadPool.QueueUserWorkItem(new WaitCallback( state =>
-            { SCTools.KillDB(); }));
+            ThreadPool.QueueUserWorkItem(state =>
+            { SCTools.KillDB(); });
         }
 
         public override bool OnKeyDown(Keycode keyCode, KeyEvent e)
